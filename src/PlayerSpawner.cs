@@ -1,0 +1,77 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+public class PlayerSpawner : MonoBehaviour
+{
+	/// <summary>
+	/// Keyed by position, so two spawners at the same rounded spot make Add throw in Start.
+	/// </summary>
+	private static Dictionary<int, PlayerSpawner> m_serverLookup = new Dictionary<int, PlayerSpawner>();
+
+	[SerializeField]
+	public bool m_isDebugSpawner = false;
+
+	/// <summary>
+	/// Packs x and z at 0.1 precision, e.g. (12.34, 5.67) gives 123 * 1000 + 56 = 123056. A z of
+	/// 100 or more, or a negative z, can collide with another spawner.
+	/// </summary>
+	public int GetUniqueID()
+	{
+		return (int)(transform.position.x * 10) * 1000 + (int)(transform.position.z * 10);
+	}
+
+	void Start()
+	{
+		m_serverLookup.Add(GetUniqueID(), this);
+	}
+
+	public static Vector3 GetClosestPos(Vector3 pos)
+	{
+		var closestDist = float.MaxValue;
+		var closestPos = Vector3.zero;
+
+		foreach (var s in m_serverLookup)
+		{
+			if (Vector3.Distance(pos, s.Value.transform.position) < closestDist)
+			{
+				closestDist = Vector3.Distance(pos, s.Value.transform.position);
+				closestPos = s.Value.transform.position;
+			}
+		}
+		return closestPos;
+	}
+
+		public static Transform GetDebugSpawner()
+	{
+		foreach (var s in m_serverLookup)
+		{
+				if (s.Value.m_isDebugSpawner)
+					return s.Value.transform;
+			}
+
+		return null;
+	}
+
+	/// <summary>
+	/// Walks to a random entry because a Dictionary has no index; returns null when there are no
+	/// spawners.
+	/// </summary>
+	public static Transform GetRandomSpawner()
+	{
+		var debugIndex = Random.Range(0, m_serverLookup.Count);
+		foreach (var s in m_serverLookup)
+		{
+			if (debugIndex == 0)
+				return s.Value.transform;
+
+			--debugIndex;
+		}
+
+		return null;
+	}
+
+	void OnDestroy()
+	{
+		m_serverLookup.Remove(GetUniqueID());
+	}
+}

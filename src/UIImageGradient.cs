@@ -1,0 +1,82 @@
+using UnityEngine;
+using System.Collections.Generic;
+using UnityEngine.UI;
+
+/// <summary>
+/// Recolours mesh vertices along a Gradient by their place between the lowest and highest vertex on
+/// one axis.
+/// </summary>
+[AddComponentMenu("UI/Effects/Gradient")]
+public class UIImageGradient : BaseMeshEffect
+{
+	public Color32 topColor = Color.white;
+	public Color32 middleColor = Color.gray;
+	public Color32 bottomColor = Color.black;
+
+	public Gradient m_gradient = new Gradient();
+	public bool vertical = true;
+
+	public void SetColors(Color col1, Color col2) {
+		m_gradient.SetKeys(new GradientColorKey[] { new GradientColorKey() { color = col2, time = 0 }, new GradientColorKey() { color = col1, time = 1 } },
+			new GradientAlphaKey[] { new GradientAlphaKey() { alpha = 1, time = 0 }, new GradientAlphaKey() { alpha = 1, time = 1 } });
+
+		//To force a refresh
+		if (GetComponent<Image>() != null) {
+			// Toggling the Image off and on makes it rebuild its mesh, so ModifyMesh runs again
+			// with the new colours.
+			GetComponent<Image>().enabled = !GetComponent<Image>().enabled;
+			GetComponent<Image>().enabled = !GetComponent<Image>().enabled;
+		}
+	}
+
+	public override void ModifyMesh(VertexHelper helper)
+	{
+		if (!IsActive() || helper.currentVertCount == 0)
+			return;
+
+		List<UIVertex> vertexList = new List<UIVertex>();
+		helper.GetUIVertexStream(vertexList);
+
+		float bottomY = float.MaxValue;
+		float topY = float.MinValue;
+
+		if (vertical)
+		{
+			for (int i = 0; i < vertexList.Count; i++)
+			{
+				bottomY = Mathf.Min(bottomY, vertexList[i].position.y);
+				topY = Mathf.Max(topY, vertexList[i].position.y);
+			}
+		}
+		else {
+			for (int i = 0; i < vertexList.Count; i++)
+			{
+				bottomY = Mathf.Min(bottomY, vertexList[i].position.x);
+				topY = Mathf.Max(topY, vertexList[i].position.x);
+			}
+		}
+
+		// If every vertex sits on the same line this span is zero and the division below gives NaN
+		// or infinity.
+		float topIsh = topY - bottomY;
+
+		UIVertex uiVertex = new UIVertex();
+		for (int i = 0; i < helper.currentVertCount; i++)
+		{
+			float yIsh = 0;
+			helper.PopulateUIVertex(ref uiVertex, i);
+
+			if (vertical) {
+				// Maps each vertex to 0 at the bottom edge and 1 at the top; for example y 25
+				// between 0 and 100 gives 0.25.
+				yIsh = (uiVertex.position.y - bottomY) / topIsh;
+			} else {
+				yIsh = (uiVertex.position.x - bottomY) / topIsh;
+			}
+
+			uiVertex.color = m_gradient.Evaluate(yIsh);
+
+			helper.SetUIVertex(uiVertex, i);
+		}
+	}
+}

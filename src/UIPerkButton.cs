@@ -1,0 +1,39 @@
+using UnityEngine;
+using UnityEngine.UI;
+using I2.Loc;
+
+/// <summary>
+/// Shows one perk and forwards its definition to the apply-perk screen.
+/// </summary>
+public class UIPerkButton : MonoBehaviour
+{
+    [SerializeField]
+    private Text m_heading;
+    [SerializeField]
+    private Text m_description;
+    [SerializeField]
+    private Transform m_meshHolder;
+    [SerializeField]
+    private Image m_backingImage;
+    [SerializeField]
+    private GameObject m_shadowImage;
+    [SerializeField]
+    private UIApplyPerk m_applyPerk;
+    [SerializeField]
+    private Material m_scrolleablePinsMaterial;
+    [SerializeField]
+    private Button3D m_button;
+
+    public PerkDefinition m_perkDef;
+
+    public void SetUpButton(PerkDefinition perkDef)
+    {
+    }
+
+    public void SetUpNextScreen()
+    {
+        // Passes the definition stored on this button; it stays as set by the caller, since
+        // SetUpButton here leaves it unchanged.
+        m_applyPerk.SetUpScreen(m_perkDef);
+    }
+}

@@ -1,0 +1,36 @@
+using UnityEngine;
+using UnityEngine.UI;
+using I2.Loc;
+
+public class UIUnlockedCar : MonoBehaviour
+{
+    [SerializeField, Header("Heading")] private Text m_headingText;
+
+    //Tags
+    [SerializeField, Header("Tags")] private UICarSequence m_sequence;
+
+    private void OnEnable()
+    {
+        DisplayCarStats(m_sequence.m_carToShow);
+    }
+
+    private void DisplayCarStats(CarInstanceDefinition car)
+    {
+    }
+
+    /// <summary>
+    /// Falls back to the raw key with a warning when the localisation lookup returns empty, so the
+    /// text is never blank.
+    /// </summary>
+    private string SetString(string s)
+    {
+        string name = ScriptLocalization.Get(s);
+        if (name == string.Empty)
+        {
+            Debug.LogWarning("Missing Loc: " + s);
+
+            return s;
+        }
+        return name;
+    }
+}
