@@ -1451,7 +1451,7 @@ public class PlayfabManager : MonoBehaviour
         return false;
     }
 
-    void OnApplicationPaused(bool paused)
+    void OnApplicationPause(bool paused)
     {
         if(paused == false)
         {
@@ -1506,7 +1506,7 @@ public class PlayfabManager : MonoBehaviour
 
     private void OnDebugCoinsSuccess(ExecuteCloudScriptResult result)
     {
-        m_currencies["CN"] += 50000;
+        m_currencies["CN"] += 5000;
         if (m_currencyChangedDelegates.ContainsKey("CN") && m_currencyChangedDelegates["CN"] != null)
             m_currencyChangedDelegates["CN"]();
     }

@@ -1,8 +1,5 @@
 using System.ComponentModel;
-using Com.RalviLio.CrashyTown;
 using UnityEngine;
-using UnityEngine.Analytics;
-using UnityEngine.SceneManagement;
 
 /// <summary>
 /// Options exposed in the developer options panel. The Category attribute groups each entry there.

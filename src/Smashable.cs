@@ -110,8 +110,6 @@ public class Smashable : MonoBehaviour
 	public void ThrowObjects(Vector3 forceDirection, float forceAmount, Car collidingCar)
 	{
 		m_smashed = SmashedState.SMASHED;
-		// Stops a reset by name; the reset is started from an IEnumerator, so this may not stop
-		// it.
 		StopCoroutine("ResetObjectInternal");
 
 		// A smash without a car, or with no local player, only marks the state and skips all
@@ -304,7 +302,7 @@ public class Smashable : MonoBehaviour
 			return;
 
 		m_smashed = SmashedState.RECOVERING;
-		StartCoroutine(ResetObjectInternal(force));
+		StartCoroutine("ResetObjectInternal", force);
 	}
 
 	private IEnumerator ResetObjectInternal(bool force)

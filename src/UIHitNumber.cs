@@ -36,7 +36,7 @@ public class UIHitNumber : MonoBehaviour {
     public Vector2 MyDesiredClampedPosition() {
         float x = Mathf.Clamp(MyPosition().x, 50, m_canvas.rect.width - 50);
         float y = Mathf.Clamp(MyPosition().y, 50, m_canvas.rect.height - 50);
-        return m_lastPos;
+        return new Vector2(x, y);
     }
 
     void LateUpdate() {

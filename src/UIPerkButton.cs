@@ -28,12 +28,15 @@ public class UIPerkButton : MonoBehaviour
 
     public void SetUpButton(PerkDefinition perkDef)
     {
+        m_perkDef = perkDef;
+        m_heading.text = ScriptLocalization.Get("Perks/" + perkDef.name);
+        m_description.text = ScriptLocalization.Get("Perks/" + perkDef.m_displayDescription);
+        Instantiate(perkDef.m_mesh, m_meshHolder, false);
     }
 
     public void SetUpNextScreen()
     {
-        // Passes the definition stored on this button; it stays as set by the caller, since
-        // SetUpButton here leaves it unchanged.
+        // Passes the definition that SetUpButton stored on this button.
         m_applyPerk.SetUpScreen(m_perkDef);
     }
 }

@@ -39,6 +39,7 @@ public class UIPerkMenu : MonoBehaviour
 
     private void OnEnable()
     {
+        m_perkButton.gameObject.SetActive(false);
     }
 
 	/// <summary>
@@ -46,6 +47,48 @@ public class UIPerkMenu : MonoBehaviour
 	/// </summary>
 	public void SetUpScreen(string category)
     {
+        foreach (UIPerkButton button in m_perkButtons)
+        {
+            Destroy(button.gameObject);
+        }
+        m_perkButtons.Clear();
+
+        switch (category)
+        {
+            case "Attack":
+                m_heading.text = ScriptLocalization.Get(m_attackHeading);
+                m_infoHeading.text = ScriptLocalization.Get(m_attackInfo);
+                break;
+            case "Bonus":
+                m_heading.text = ScriptLocalization.Get(m_bonusHeading);
+                m_infoHeading.text = ScriptLocalization.Get(m_bonusInfo);
+                break;
+            case "General":
+                m_heading.text = ScriptLocalization.Get(m_generalHeading);
+                m_infoHeading.text = ScriptLocalization.Get(m_generalInfo);
+                break;
+            case "Style":
+                m_heading.text = ScriptLocalization.Get(m_styleHeading);
+                m_infoHeading.text = ScriptLocalization.Get(m_styleInfo);
+                break;
+        }
+
+        int found = 0;
+        foreach (PerkDefinition perk in Bootstrap.Instance.InventoryManager.Perks)
+        {
+            if (perk.m_category.ToString() == category)
+            {
+                UIPerkButton button = Instantiate(m_perkButton, m_perkButton.transform.parent, false);
+                button.SetUpButton(perk);
+                button.gameObject.SetActive(true);
+                m_perkButtons.Add(button);
+                if (Bootstrap.Instance.PlayfabManager.HasFoundPerk(perk.name))
+                {
+                    found++;
+                }
+            }
+        }
+        m_progressText.text = found + "/" + m_perkButtons.Count;
     }
 
 }

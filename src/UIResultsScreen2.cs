@@ -226,7 +226,7 @@ public class UIResultsScreen2 : MonoBehaviour
 		}
 
 		// TickupCoinReward starts its count from this value.
-		m_coinReward = finalScore;
+		m_coinReward = Bootstrap.Instance.RewardManager.CoinReward;
 		// The loop exits before progress reaches 1, so the exact totals are written here.
 		m_finalPointsText.text = string.Format("{0:n0}", finalScore);
 		m_coinsText.text = "+" + Bootstrap.Instance.RewardManager.CoinReward;

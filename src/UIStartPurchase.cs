@@ -77,12 +77,14 @@ public class UIStartPurchase : MonoBehaviour
     }
     public void Popup(List<PurchaseInfo> purchaseInfo)
     {
+        m_purchaseInfo = purchaseInfo;
+        m_selection = -1;
     }
 
     //Selected new item
     public void SelectItem(int item)
     {
-
+        m_selection = item;
     }
 
     public void FinishedSelecting()

@@ -16,6 +16,7 @@ public class UIUnlockedCar : MonoBehaviour
 
     private void DisplayCarStats(CarInstanceDefinition car)
     {
+        m_headingText.text = SetString(car.m_carMakeAndModel.m_localisationName);
     }
 
     /// <summary>

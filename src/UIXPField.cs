@@ -111,8 +111,7 @@ public class UIXPField : MonoBehaviour
             yield return null;
         }
 
-        // This resets this object's parent, not the text's parent that was scaled above.
-        transform.parent.localScale = m_origScale;
+        m_progressText.transform.parent.localScale = m_origScale;
     }
 
 }

@@ -74,10 +74,9 @@ public class WeaponRocket : MonoBehaviour
 			{
 				for (int t = 0; t < 5; t++)
 				{
-					r.direction = Quaternion.AngleAxis(t * 10.0f, Vector3.up) * (m_target.BodyMeshColliderHome.position - r.origin).normalized;
+					r.direction = Quaternion.AngleAxis((t + 1) * 10.0f, Vector3.up) * (m_target.BodyMeshColliderHome.position - r.origin).normalized;
 					if (!Physics.Raycast(r, out h, Vector3.Distance(m_target.transform.position, transform.position), 2048))
 					{
-						r.direction = Quaternion.AngleAxis((t + 1) * 10.0f, Vector3.up) * (m_target.BodyMeshColliderHome.position - r.origin).normalized;
 						// Waypoint is half the source to target distance along the clear
 						// direction, kept at the ray origin height, e.g. 20 units apart gives a
 						// point 10 units out.
