@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using EasyMobile;
@@ -84,13 +85,20 @@ public class AdManager : MonoBehaviour
 	{
 		if (!IsRewardedAdAvailable(placement))
 		{
-			callback(false);
+			// Answered on the next frame, as a shown ad is, so callers get one order either way.
+			StartCoroutine(AnswerNoAd(callback));
 			return;
 		}
 		m_watched[placement] = WatchedToday(placement) + 1;
 		m_watchedDate[placement] = Today;
 		m_pending[placement] = callback;
 		Advertising.ShowRewardedAd(placement);
+	}
+
+	private IEnumerator AnswerNoAd(Action<bool> callback)
+	{
+		yield return null;
+		callback(false);
 	}
 
 	private void OnRewardedAdCompleted(string placement)

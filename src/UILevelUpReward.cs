@@ -93,7 +93,7 @@ public class UILevelUpReward : MonoBehaviour {
 			loc = description;
 		}
 
-		newPrize.GetComponentInChildren<Text> ().text = loc;
+		newPrize.GetComponentInChildren<Text> (true).text = loc;
 
 		newPrize.SetActive (true);
 	}
@@ -115,7 +115,7 @@ public class UILevelUpReward : MonoBehaviour {
 
 		GameObject newPrize = Instantiate (m_nextPrizeTemplate, m_nextPrizeTemplate.transform.parent, false) as GameObject;
 
-		newPrize.GetComponentInChildren<Text> ().text = string.Format(desc, amount.ToString());
+		newPrize.GetComponentInChildren<Text> (true).text = string.Format(desc, amount.ToString());
 
 		newPrize.SetActive (true);
 	}

@@ -45,7 +45,7 @@ public class UIPerksUnlocked : MonoBehaviour {
             {
                 // Copies are parented beside the template so they share its layout group.
                 GameObject newPerk = Instantiate(m_fullPerk, m_fullPerk.transform.parent, false) as GameObject;
-                newPerk.GetComponentInChildren<Text>().text = I2.Loc.ScriptLocalization.Get("Perks/" + perk.m_displayDescription);
+                newPerk.GetComponentInChildren<Text>(true).text = I2.Loc.ScriptLocalization.Get("Perks/" + perk.m_displayDescription);
                 newPerk.SetActive(true);
                 m_perks.Add(newPerk);
                 found++;
@@ -53,7 +53,7 @@ public class UIPerksUnlocked : MonoBehaviour {
             else
             {
                 GameObject newPerk = Instantiate(m_emptyPerk, m_emptyPerk.transform.parent, false) as GameObject;
-                newPerk.GetComponentInChildren<Text>().text = I2.Loc.ScriptLocalization.Get("Perks/" + perk.m_displayDescription);
+                newPerk.GetComponentInChildren<Text>(true).text = I2.Loc.ScriptLocalization.Get("Perks/" + perk.m_displayDescription);
                 newPerk.SetActive(true);
                 m_perks.Add(newPerk);
             }

@@ -47,7 +47,7 @@ public class UIProgressSmashEvents : MonoBehaviour
             if (combo.Value)
             {
                 GameObject newPerk = Instantiate(m_foundEvent, m_foundEvent.transform.parent, false) as GameObject;
-                newPerk.GetComponentInChildren<Text>().text = ScriptLocalization.Get(combo.Key);
+                newPerk.GetComponentInChildren<Text>(true).text = ScriptLocalization.Get(combo.Key);
                 newPerk.SetActive(true);
                 m_perks.Add(newPerk);
                 found++;
@@ -55,7 +55,7 @@ public class UIProgressSmashEvents : MonoBehaviour
             else
             {
                 GameObject newPerk = Instantiate(m_emptyEvent, m_emptyEvent.transform.parent, false) as GameObject;
-                newPerk.GetComponentInChildren<Text>().text = ScriptLocalization.Get(combo.Key);
+                newPerk.GetComponentInChildren<Text>(true).text = ScriptLocalization.Get(combo.Key);
                 newPerk.SetActive(true);
                 m_perks.Add(newPerk);
             }
