@@ -26,10 +26,10 @@ public class ScreenTests
 			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 			{
 				Type ft = f.FieldType;
-				if (f.GetValue(c) != null)
-					continue;
-				if (ft == typeof(AnimationCurve))
+				if (ft == typeof(AnimationCurve) && ((AnimationCurve)f.GetValue(c)).length == 0)
 					f.SetValue(c, AnimationCurve.Linear(0, 0, 1, 1));
+				else if (f.GetValue(c) != null)
+					continue;
 				else if (ft == typeof(GameObject))
 					f.SetValue(c, Child(c, f.Name, typeof(Transform)).gameObject);
 				else if (typeof(Component).IsAssignableFrom(ft) && ft.Namespace != null && ft.Namespace.StartsWith("UnityEngine"))
