@@ -419,38 +419,44 @@ public class MenuTests
 		}
 	}
 
+	static UIHitDamageMessages HitMessages(Scene scene, Transform target)
+	{
+		scene.Bootstrap();
+		Camera camera = scene.Add<Camera>("Camera");
+		camera.tag = "MainCamera";
+		camera.aspect = 1;
+		Car player = scene.Add<Car>("Player", false);
+		Scene.Set(player, "m_isLocalPlayer", true);
+		player.gameObject.SetActive(true);
+		target.position = new Vector3(0, 0, 10);
+
+		var canvas = scene.Add<RectTransform>("Canvas");
+		canvas.sizeDelta = new Vector2(800, 600);
+		var messages = scene.Add<UIHitDamageMessages>("Hits", false);
+		messages.transform.SetParent(canvas, false);
+		Scene.Set(messages, "m_canvas", canvas);
+		UIHitNumber template = Part<UIHitNumber>(scene, messages, "m_template");
+		template.m_damage = scene.Add<Text>("Damage");
+		template.m_damage.transform.SetParent(template.transform, false);
+		Scene.Set(template, "m_canvas", canvas);
+		Scene.Set(template, "m_parentCanvas", canvas);
+		Scene.Set(messages, "m_regularTime", new MinMax { Min = 1, Max = 1 });
+		foreach (string curve in new[] { "m_damageToScaleCurve", "m_regularCurve", "m_regularMoveCurve", "m_regularAlpha" })
+			Scene.Set(messages, curve, AnimationCurve.Linear(0, 1, 1, 1));
+		Obj(scene, messages, "m_crownHitObject", false);
+		Part<UIClampHitOverlap>(scene, messages, "m_uiElementsToAvoid");
+		messages.gameObject.SetActive(true);
+		Scene.Frames(1);
+		return messages;
+	}
+
 	[Fact]
 	public void D11_HitNumberFollowsTargetAndClamps()
 	{
 		using (var scene = new Scene())
 		{
-			scene.Bootstrap();
-			Camera camera = scene.Add<Camera>("Camera");
-			camera.tag = "MainCamera";
-			camera.aspect = 1;
-			Car player = scene.Add<Car>("Player", false);
-			Scene.Set(player, "m_isLocalPlayer", true);
-			player.gameObject.SetActive(true);
 			Transform target = scene.New("Target").transform;
-			target.position = new Vector3(0, 0, 10);
-
-			var canvas = scene.Add<RectTransform>("Canvas");
-			canvas.sizeDelta = new Vector2(800, 600);
-			var messages = scene.Add<UIHitDamageMessages>("Hits", false);
-			messages.transform.SetParent(canvas, false);
-			Scene.Set(messages, "m_canvas", canvas);
-			UIHitNumber template = Part<UIHitNumber>(scene, messages, "m_template");
-			template.m_damage = scene.Add<Text>("Damage");
-			template.m_damage.transform.SetParent(template.transform, false);
-			Scene.Set(template, "m_canvas", canvas);
-			Scene.Set(template, "m_parentCanvas", canvas);
-			Scene.Set(messages, "m_regularTime", new MinMax { Min = 1, Max = 1 });
-			foreach (string curve in new[] { "m_damageToScaleCurve", "m_regularCurve", "m_regularMoveCurve", "m_regularAlpha" })
-				Scene.Set(messages, curve, AnimationCurve.Linear(0, 1, 1, 1));
-			Obj(scene, messages, "m_crownHitObject", false);
-			Part<UIClampHitOverlap>(scene, messages, "m_uiElementsToAvoid");
-			messages.gameObject.SetActive(true);
-			Scene.Frames(1);
+			UIHitDamageMessages messages = HitMessages(scene, target);
 
 			messages.CreateMessage(25, WeaponInstance.HitType.Hit, target, Vector3.zero, false);
 			UIHitNumber hit = messages.GetComponentInChildren<UIHitNumber>();
@@ -464,6 +470,27 @@ public class MenuTests
 
 			Scene.Frames(35);
 			Assert.Null(messages.GetComponentInChildren<UIHitNumber>());
+		}
+	}
+
+	[Fact]
+	public void D11_TwoHitNumbersOnOneSpotArePushedApart()
+	{
+		using (var scene = new Scene())
+		{
+			Transform target = scene.New("Target").transform;
+			UIHitDamageMessages messages = HitMessages(scene, target);
+			Scene.Set(messages, "m_startPositionJitter", 1f);
+			Scene.Set(messages, "m_minDistForSpread", 100f);
+			Scene.Set(messages, "m_moveAwayFactor", 0.1f);
+			Scene.Set(messages, "m_moveAwayFriction", 0.5f);
+
+			messages.CreateMessage(10, WeaponInstance.HitType.Hit, target, Vector3.zero, false);
+			messages.CreateMessage(20, WeaponInstance.HitType.Hit, target, Vector3.zero, false);
+			Scene.Frames(10);
+			UIHitNumber[] hits = messages.GetComponentsInChildren<UIHitNumber>();
+			Assert.Equal(2, hits.Length);
+			Assert.True(Vector3.Distance(hits[0].transform.localPosition, hits[1].transform.localPosition) > 50);
 		}
 	}
 }
