@@ -14,20 +14,18 @@ public class UIApplyPerk : MonoBehaviour
 	[SerializeField]
 	private Transform m_meshHolder;
 
-	private PerkDefinition m_perkDef;
 	private Object m_shownMesh;
 
 	public void SetUpScreen(PerkDefinition perkDef)
 	{
-		m_perkDef = perkDef;
-		m_heading.text = ScriptLocalization.Get("Perks/" + m_perkDef.name);
-		m_description.text = ScriptLocalization.Get("Perks/" + m_perkDef.m_displayDescription);
+		m_heading.text = ScriptLocalization.Get("Perks/" + perkDef.name);
+		m_description.text = ScriptLocalization.Get("Perks/" + perkDef.m_displayDescription);
 
 		// The mesh of the perk shown before is replaced by the new one.
 		if (m_shownMesh != null)
 		{
 			Destroy(m_shownMesh);
 		}
-		m_shownMesh = Instantiate(m_perkDef.m_mesh, m_meshHolder, false);
+		m_shownMesh = Instantiate(perkDef.m_mesh, m_meshHolder, false);
 	}
 }

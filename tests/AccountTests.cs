@@ -31,13 +31,7 @@ public class AccountTests
 	// Logs in once setUp has changed the title or made the player that the login will find.
 	static Bootstrap LogIn(Scene scene, Action setUp)
 	{
-		Bootstrap bootstrap = scene.Bootstrap(false);
-		setUp();
-		bootstrap.gameObject.SetActive(true);
-		for (int i = 0; i < 300 && !bootstrap.PlayfabManager.Connected; i++)
-		{
-			EngineHost.Frame(1.0f / 30.0f);
-		}
+		Bootstrap bootstrap = scene.Bootstrap(true, b => setUp());
 		Assert.True(bootstrap.PlayfabManager.Connected);
 		return bootstrap;
 	}

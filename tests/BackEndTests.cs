@@ -11,10 +11,7 @@ public class BackEndTests
 	// Logs in as Scene.Bootstrap does, after setUp has done the inspector's and the device's part.
 	static Bootstrap LogIn(Scene scene, Action<Bootstrap> setUp)
 	{
-		Bootstrap bootstrap = scene.Bootstrap(false);
-		setUp(bootstrap);
-		bootstrap.gameObject.SetActive(true);
-		Scene.Frames(10);
+		Bootstrap bootstrap = scene.Bootstrap(true, setUp);
 		Assert.True(bootstrap.PlayfabManager.Connected);
 		return bootstrap;
 	}

@@ -15,12 +15,7 @@ public class GarageTests
 	// Logs in with the inventory's inspector fields set first, as the scene would hold them.
 	static Bootstrap LogIn(Scene scene, System.Action<InventoryManager> inspector)
 	{
-		Bootstrap bootstrap = scene.Bootstrap(false);
-		inspector(bootstrap.InventoryManager);
-		bootstrap.gameObject.SetActive(true);
-		for (int i = 0; i < 300 && !bootstrap.PlayfabManager.Connected; i++)
-			Scene.Frames(1);
-		return bootstrap;
+		return scene.Bootstrap(true, b => inspector(b.InventoryManager));
 	}
 
 	// Adds items to the player's server inventory and has the game load the account again.
@@ -39,16 +34,9 @@ public class GarageTests
 		return new ItemInstance { ItemId = "CAR", ItemInstanceId = id, CustomData = data };
 	}
 
-	static T Asset<T>(string name) where T : ScriptableObject
-	{
-		var asset = ScriptableObject.CreateInstance<T>();
-		asset.name = name;
-		return asset;
-	}
-
 	static EquipItemProperties Item(string name, Group group, Rarity rarity, bool unlockable = true)
 	{
-		var item = Asset<EquipItemProperties>(name);
+		var item = Scene.Asset<EquipItemProperties>(name);
 		item.m_group = group;
 		item.m_rarity = rarity;
 		item.m_unlockable = unlockable;
@@ -80,7 +68,7 @@ public class GarageTests
 			Assert.Equal("C1", garage.CurrentCar.m_playfabID);
 			Assert.Equal("C1", selected);
 
-			var van = Asset<CarMakeAndModel>("Van");
+			var van = Scene.Asset<CarMakeAndModel>("Van");
 			bootstrap.m_carMakeModelList.m_carDefinitionList.Add(van);
 			garage.RollRandomCar();
 			Assert.Same(van, garage.CurrentCar.m_carMakeAndModel);
@@ -112,7 +100,7 @@ public class GarageTests
 		using (var scene = new Scene())
 		{
 			InventoryManager garage = scene.Bootstrap(false).InventoryManager;
-			var model = Asset<CarMakeAndModel>("Buggy");
+			var model = Scene.Asset<CarMakeAndModel>("Buggy");
 			model.m_points = 10;
 			model.m_bodyData.Add(new CarMakeAndModel.BodyData { m_rarity = ComponentRarity.Common });
 			var option = new CarMakeAndModel.ComponentList();
@@ -211,7 +199,7 @@ public class GarageTests
 		using (var scene = new Scene())
 		{
 			InventoryManager garage = scene.Bootstrap(false).InventoryManager;
-			var perks = new[] { "Ram", "Magnet", "Spikes" }.Select(n => Asset<PerkDefinition>(n)).ToList();
+			var perks = new[] { "Ram", "Magnet", "Spikes" }.Select(n => Scene.Asset<PerkDefinition>(n)).ToList();
 			perks[1].m_category = PerkDefinition.Category.Bonus;
 			Scene.Set(garage, "m_perks", perks);
 
@@ -231,12 +219,12 @@ public class GarageTests
 			InventoryManager garage = scene.Bootstrap(false).InventoryManager;
 			Scene.Set(garage, "m_wheelItems", new List<EquipItemProperties> { Item("Wheel 1", Group.Wheels, Rarity.Rare, false), Item("W2", Group.Wheels, Rarity.Rare) });
 			Scene.Set(garage, "m_hornItems", new List<EquipItemProperties> { Item("Horn0", Group.Horns, Rarity.Rare), Item("H1", Group.Horns, Rarity.Common) });
-			var van = Asset<CarMakeAndModel>("Van");
+			var van = Scene.Asset<CarMakeAndModel>("Van");
 			van.m_weighting = 7;
 			van.m_allowRare = true;
 			van.m_rarity = ComponentRarity.Rare;
 			van.m_shopCategory = CarMakeAndModel.ShopCategory.RARE;
-			var hidden = Asset<CarMakeAndModel>("Hidden");
+			var hidden = Scene.Asset<CarMakeAndModel>("Hidden");
 			hidden.m_allowRare = true;
 			hidden.m_ignoreAndDontUpload = true;
 			garage.m_carMakeModelList.m_carDefinitionList.AddRange(new[] { van, hidden });
@@ -291,7 +279,7 @@ public class GarageTests
 			CarMakeAndModel buggy = bootstrap.m_carMakeModelList.m_carDefinitionList[0];
 			buggy.m_components.Add(new CarMakeAndModel.ComponentList());
 			buggy.m_components.Add(new CarMakeAndModel.ComponentList());
-			var stored = Asset<StoredCar>("Showroom");
+			var stored = Scene.Asset<StoredCar>("Showroom");
 			stored.m_definition = "Buggy,1,0,R:2:5,0,-1,3,4,0,0,1,2:0,0,-1,6,7:Ram,Magnet";
 			CarInstanceDefinition car = stored.CarInstanceDefinition;
 
@@ -309,7 +297,7 @@ public class GarageTests
 	{
 		using (new Scene())
 		{
-			var visual = Asset<PropCarVisual>("Visual");
+			var visual = Scene.Asset<PropCarVisual>("Visual");
 			visual.m_BRDFGradient = new Texture2D(2, 64);
 			visual.m_BRDFGradient.SetPixel(1, 32, Color.red);
 			visual.m_BRDFGradient.SetPixel(1, 60, Color.blue);

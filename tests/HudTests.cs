@@ -30,13 +30,11 @@ public class HudTests
 	// The Bootstrap with the store selling one product, logged in.
 	static Bootstrap Shop(Scene scene, string product)
 	{
-		Bootstrap bootstrap = scene.Bootstrap(false);
-		Scene.Set(bootstrap.Purchaser, "m_productIds", new List<string> { product });
-		Scene.Set(bootstrap.Purchaser, "m_prices", new List<float> { 4.99f });
-		bootstrap.gameObject.SetActive(true);
-		for (int i = 0; i < 300 && !bootstrap.PlayfabManager.Connected; i++)
-			Scene.Frames(1);
-		return bootstrap;
+		return scene.Bootstrap(true, b =>
+		{
+			Scene.Set(b.Purchaser, "m_productIds", new List<string> { product });
+			Scene.Set(b.Purchaser, "m_prices", new List<float> { 4.99f });
+		});
 	}
 
 	static UIIAPHandler PackButton(Scene scene, string product, out Text price, out List<UIMenuGenericMessagePopUp> messages)

@@ -54,13 +54,6 @@ public class MatchTests
 		return prop;
 	}
 
-	static T Asset<T>(string name) where T : ScriptableObject
-	{
-		var asset = ScriptableObject.CreateInstance<T>();
-		asset.name = name;
-		return asset;
-	}
-
 	static int Played(string soundGroup)
 	{
 		return MasterAudio.Played.FindAll(v => v.SoundGroup == soundGroup).Count;
@@ -96,7 +89,7 @@ public class MatchTests
 	{
 		using (var scene = new Scene())
 		{
-			var suspension = Asset<PropCarSuspension>("Suspension");
+			var suspension = Scene.Asset<PropCarSuspension>("Suspension");
 			var wheelPositions = new[] { new Vector3(-1, 0, 1.5f), new Vector3(1, 0, 1.5f), new Vector3(-1, 0, -1.5f), new Vector3(1, 0, -1.5f) };
 			Car car = NewCar(scene, "Car", Vector3.zero, false, c =>
 			{
@@ -188,7 +181,7 @@ public class MatchTests
 			Scene.Set(bootstrap.ComboManager, "m_combos", new List<ComboManager.Combo> { new ComboManager.Combo { m_name = "Smasher", m_event = "smashable", m_amount = 1, m_window = 5 } });
 			Game game = NewGame(scene);
 			Scene.Set(game, "m_selfReturnTime", 1.0f);
-			var currency = Asset<PropCurrency>("Currency");
+			var currency = Scene.Asset<PropCurrency>("Currency");
 			Car car = NewCar(scene, "Player", new Vector3(0, 0, -5), true, c => Scene.Set(c, "m_propCurrency", currency));
 
 			GameObject hits = scene.New("Hits", false);
@@ -206,14 +199,14 @@ public class MatchTests
 			Scene.Set(game.m_hitMessage, "m_crownHitObject", crown);
 			hits.SetActive(true);
 
-			var props = Asset<SmashableProperties>("Bench");
-			props.m_hitForceEffect = Asset<ForceEffect>("Bump");
+			var props = Scene.Asset<SmashableProperties>("Bench");
+			props.m_hitForceEffect = Scene.Asset<ForceEffect>("Bump");
 			props.m_debrisDirectionForceMultiplier = new MinMax { Min = 1, Max = 1 };
 			props.m_debrisTime = new MinMax { Min = 1, Max = 1 };
 			props.m_debrisScale = AnimationCurve.Linear(0, 1, 1, 0);
-			props.m_gemProps = Asset<CollectibleProperties>("Gem");
+			props.m_gemProps = Scene.Asset<CollectibleProperties>("Gem");
 			props.m_gemProps.m_collectiblePrefab = scene.Add<Collectible>("GemPrefab", false);
-			props.m_tokenProps = Asset<CollectibleProperties>("Token");
+			props.m_tokenProps = Scene.Asset<CollectibleProperties>("Token");
 			props.m_tokenProps.m_collectiblePrefab = scene.Add<Collectible>("TokenPrefab", false);
 
 			GameObject group = scene.New("Props");
@@ -284,7 +277,7 @@ public class MatchTests
 		using (var scene = new Scene())
 		{
 			Game game = NewGame(scene);
-			var props = Asset<SmashableProperties>("Bin");
+			var props = Scene.Asset<SmashableProperties>("Bin");
 			props.m_respawnScale = AnimationCurve.Linear(0, 0, 1, 1);
 			Smashable bin = NewProp(scene, "Bin", new Vector3(0, 0, 10), props);
 			Smashable cone = NewProp(scene, "Cone", new Vector3(2, 0, 10), props);
@@ -333,7 +326,7 @@ public class MatchTests
 			Game game = NewGame(scene);
 			game.m_ROISize = 100;
 			game.m_ROICount = new Vector2(3, 3);
-			var props = Asset<SmashableProperties>("Crate");
+			var props = Scene.Asset<SmashableProperties>("Crate");
 			Smashable near = NewProp(scene, "Near", new Vector3(250, 0, 50), props);
 			Smashable far = NewProp(scene, "Far", new Vector3(0, 0, 290), props);
 			far.m_points = 20;
@@ -558,9 +551,9 @@ public class MatchTests
 				body = new GameObject("Body").transform;
 				body.SetParent(c.transform, false);
 				Scene.Set(c, "m_body", body);
-				Scene.Set(c, "m_suspensionSettings", Asset<PropCarSuspension>("Suspension"));
+				Scene.Set(c, "m_suspensionSettings", Scene.Asset<PropCarSuspension>("Suspension"));
 			});
-			var effect = Asset<ForceEffect>("Bump");
+			var effect = Scene.Asset<ForceEffect>("Bump");
 			effect.m_direction = Vector3.forward;
 			effect.m_suspensionDistance = 0.2f;
 			effect.m_time = 0.5f;
@@ -582,7 +575,7 @@ public class MatchTests
 
 	static WeaponProperties Weapon(string name, WeaponProperties.WeaponType type)
 	{
-		var weapon = Asset<WeaponProperties>(name);
+		var weapon = Scene.Asset<WeaponProperties>(name);
 		weapon.m_weaponType = type;
 		weapon.m_lockOnRange = 30;
 		weapon.m_critChance = 0;
@@ -774,8 +767,8 @@ public class MatchTests
 		using (var scene = new Scene())
 		{
 			Game game = NewGame(scene);
-			var rockets = Asset<WeaponProperties>("WeaponRockets");
-			var peashooter = Asset<WeaponProperties>("WeaponPeashooter");
+			var rockets = Scene.Asset<WeaponProperties>("WeaponRockets");
+			var peashooter = Scene.Asset<WeaponProperties>("WeaponPeashooter");
 			Scene.Get<List<WeaponProperties>>(game, "m_weapons").AddRange(new[] { rockets, peashooter });
 
 			Assert.Equal(675734480u, rockets.CRC);

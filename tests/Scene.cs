@@ -58,17 +58,23 @@ public class Scene : IDisposable
 		throw new MissingFieldException(target.GetType().Name, field);
 	}
 
+	public static T Asset<T>(string name) where T : ScriptableObject
+	{
+		T asset = ScriptableObject.CreateInstance<T>();
+		asset.name = name;
+		return asset;
+	}
+
 	/// <summary>
 	/// The first scene's Bootstrap object with its managers and a one-car model list, as the
-	/// example builds it; logged in through the PlayFab stand-in's title data when asked.
+	/// example builds it. setUp plays the inspector's part before the object wakes; then, when
+	/// asked, it logs in through the PlayFab stand-in's title data.
 	/// </summary>
-	public Bootstrap Bootstrap(bool logIn = true)
+	public Bootstrap Bootstrap(bool logIn = true, Action<Bootstrap> setUp = null)
 	{
 		PlayFabClientAPI.Reset();
-		var model = ScriptableObject.CreateInstance<CarMakeAndModel>();
-		model.name = "Buggy";
 		var models = ScriptableObject.CreateInstance<PropCarMakeModelList>();
-		models.m_carDefinitionList.Add(model);
+		models.m_carDefinitionList.Add(Asset<CarMakeAndModel>("Buggy"));
 
 		GameObject go = New("Bootstrap", false);
 		var bootstrap = go.AddComponent<Bootstrap>();
@@ -79,6 +85,8 @@ public class Scene : IDisposable
 		bootstrap.m_carMakeModelList = models;
 		bootstrap.InventoryManager.m_carMakeModelList = models;
 		Set(bootstrap.PlayfabManager, "m_titleID", "CARCOMBAT");
+		if (setUp != null)
+			setUp(bootstrap);
 		if (logIn)
 		{
 			go.SetActive(true);

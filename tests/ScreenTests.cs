@@ -40,13 +40,6 @@ public class ScreenTests
 		return c;
 	}
 
-	static T Asset<T>(string name) where T : ScriptableObject
-	{
-		T asset = ScriptableObject.CreateInstance<T>();
-		asset.name = name;
-		return asset;
-	}
-
 	static void Raised(List<byte> events, System.Action body)
 	{
 		PhotonNetwork.EventCallback listener = (code, content, sender) => events.Add(code);
@@ -108,7 +101,7 @@ public class ScreenTests
 			Scene.Set(screen, "m_xpField", Child<UIXPField>(screen, "XP"));
 			Scene.Set(screen, "m_carContainer", Child<UICarSubMenu>(screen, "Container", false));
 			Scene.Set(screen, "m_cam", Child<UICameraShakeable>(screen, "Cam"));
-			Scene.Set(screen, "m_camShake", Asset<ForceEffect>("Shake"));
+			Scene.Set(screen, "m_camShake", Scene.Asset<ForceEffect>("Shake"));
 			Scene.Set(screen, "m_carScaleTime", 0.1f);
 			Scene.Set(screen, "m_animateTime", 0.1f);
 			screen.gameObject.SetActive(true);
@@ -196,7 +189,7 @@ public class ScreenTests
 			{
 				clubs[i] = Child<UIClubSelectButton>(list.transform, names[i]);
 				clubs[i].m_button = Child<Button3D>(clubs[i], "Button");
-				clubs[i].m_teamProps = Asset<TeamProperties>(names[i]);
+				clubs[i].m_teamProps = Scene.Asset<TeamProperties>(names[i]);
 				clubs[i].m_teamProps.m_teamName = names[i];
 			}
 			Scene.Set(screen, "m_clubs", clubs);
@@ -330,7 +323,7 @@ public class ScreenTests
 		{
 			Bootstrap bootstrap = scene.Bootstrap();
 			GameObject root = scene.New("Menu");
-			var model = Asset<CarMakeAndModel>("Zapper");
+			var model = Scene.Asset<CarMakeAndModel>("Zapper");
 			model.m_localisationName = "Blaster";
 			var carSequence = Child<UICarSequence>(root.transform, "CarSequence");
 			carSequence.m_carToShow = new CarInstanceDefinition(model);
@@ -343,10 +336,10 @@ public class ScreenTests
 			car.gameObject.SetActive(true);
 			Assert.Equal("Zapper", Scene.Get<Text>(car, "m_headingText").text);
 
-			var item = Asset<EquipItemProperties>("AerialFlag");
+			var item = Scene.Asset<EquipItemProperties>("AerialFlag");
 			item.m_group = InventoryManager.ItemGroup.Aerials;
 			item.m_rarity = InventoryManager.Rarity.Rare;
-			var rare = Asset<RarityProperties>("Rare");
+			var rare = Scene.Asset<RarityProperties>("Rare");
 			rare.m_color = Color.red;
 			var partSequence = Child<UIPurchaseSequence>(root.transform, "PartSequence");
 			partSequence.m_itemToGive = item;
@@ -484,7 +477,7 @@ public class ScreenTests
 			var game = scene.Add<Game>("Game");
 			var ai = Child<AIManager>(game, "AI");
 			Scene.Set(ai, "m_aiCarPrefab", Child<Car>(ai, "AICar", false));
-			Scene.Get<List<WeaponProperties>>(game, "m_weapons").Add(Asset<WeaponProperties>("WeaponPeashooter"));
+			Scene.Get<List<WeaponProperties>>(game, "m_weapons").Add(Scene.Asset<WeaponProperties>("WeaponPeashooter"));
 			var player = Child<Car>(game, "Player", false);
 			Scene.Set(player, "m_isLocalPlayer", true);
 			player.gameObject.SetActive(true);
