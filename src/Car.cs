@@ -4,7 +4,8 @@ using UnityEngine;
 /// <summary>
 /// A car in the match: the local player's, an AI's or one shown in the menus. It keeps its score,
 /// tokens, shield, weapon and upgrades, plays the visual side of hits and force effects on its
-/// body springs, and drives straight ahead once accelerating. There is no driving physics here.
+/// body springs, probes the ground under its wheels, smashes the props it meets and drives
+/// straight ahead once accelerating. There is no driving physics here.
 /// </summary>
 public class Car : MonoBehaviour
 {
@@ -553,6 +554,16 @@ public class Car : MonoBehaviour
 
 	#endregion
 
+	/// <summary>
+	/// A standing prop that the car meets is smashed along the car's direction of travel.
+	/// </summary>
+	void OnCollisionEnter(Collision collision)
+	{
+		Smashable smashable = collision.collider.GetComponentInParent<Smashable>();
+		if (smashable != null && smashable.GetSmashedState == Smashable.SmashedState.ALIVE)
+			smashable.ThrowObjects(transform.forward, m_speed, this);
+	}
+
 	void Update()
 	{
 		float deltaTime = Time.deltaTime;
@@ -602,6 +613,15 @@ public class Car : MonoBehaviour
 			m_rollSpring.Update(m_suspensionSettings.m_rollStiffness * stiffness, m_suspensionSettings.m_rollDamping * damping, m_suspensionSettings.m_rollMass);
 			if (m_body != null)
 				m_body.localRotation = Quaternion.Euler(m_pitchSpring.CurrentValue * m_maxBodyTilt, 0.0f, -m_rollSpring.CurrentValue * m_maxBodyTilt);
+
+			foreach (CarWheel wheel in m_wheels)
+			{
+				if (wheel.Node != null)
+				{
+					wheel.UpdateCollision(m_suspensionSettings.m_gutterHeight);
+					wheel.UpdateCollisionVisual(m_suspensionSettings.m_gutterHeight);
+				}
+			}
 		}
 
 		// Front wheels show the steer override, e.g. the fixed 45 degrees of the results screen.

@@ -599,6 +599,10 @@ public class PlayfabManager : MonoBehaviour
                     {
                         pi.m_cost = (int)(ulong)infoObject["Cost"];
                     }
+                    if (infoObject.ContainsKey("Placement"))
+                    {
+                        pi.m_placement = infoObject["Placement"] as string;
+                    }
 
                     switch (infoObject["Type"] as string)
                     {
@@ -664,6 +668,7 @@ public class PlayfabManager : MonoBehaviour
 
     private void OnTitleNews(GetTitleNewsResult result)
     {
+        m_unreadNews.Clear();
         foreach (var newsItem in result.News)
         {
             object newsData;

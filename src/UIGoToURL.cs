@@ -9,7 +9,7 @@ public class UIGoToURL : MonoBehaviour {
 	public void GoToURL() {
 		//playeremail
 		string url = "mailto:" + m_email 
-			+ "?subject=" + WWW.EscapeURL(Bootstrap.Instance.PlayfabManager.Nickname.ToString()).Replace("+","%20")
+			+ "?subject=" + WWW.EscapeURL(Bootstrap.Instance.PlayfabManager.Nickname ?? string.Empty).Replace("+","%20")
 			+":%20" + WWW.EscapeURL(m_subject).Replace("+","%20")
 			+ "&body=%0A%0A---PlayerInfo---%0APlayer%20ID:%20" + WWW.EscapeURL(Bootstrap.Instance.PlayfabManager.PlayFabID.ToString())
 			+ "%0APlatform:%20" + WWW.EscapeURL(SystemInfo.deviceModel).Replace("+","%20")

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -9,8 +10,11 @@ public class UIRewardController : MonoBehaviour
 	[SerializeField]
 	private Car m_carPrefab;
 
+	private Dictionary<CarInstanceDefinition, Car> m_cars = new Dictionary<CarInstanceDefinition, Car>();
+
 	/// <summary>
-	/// A new display car dressed as the given definition, or null when there is no definition.
+	/// The display car dressed as the given definition: made on the first call and given back
+	/// while it stands dressed so; null when there is no definition.
 	/// </summary>
 	public Car GetCar(CarInstanceDefinition definition)
 	{
@@ -18,9 +22,15 @@ public class UIRewardController : MonoBehaviour
 		{
 			return null;
 		}
-		Car car = Instantiate(m_carPrefab, transform, false);
+		Car car;
+		if (m_cars.TryGetValue(definition, out car) && car != null && car.m_carDefinition == definition)
+		{
+			return car;
+		}
+		car = Instantiate(m_carPrefab, transform, false);
 		car.UpdateFromGarageInfo(definition);
 		car.gameObject.SetActive(true);
+		m_cars[definition] = car;
 		return car;
 	}
 }

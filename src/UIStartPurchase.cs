@@ -87,8 +87,25 @@ public class UIStartPurchase : MonoBehaviour
         m_selection = item;
     }
 
+    /// <summary>
+    /// Spends the chosen option's cost and adds its head start: its weapon, else its tokens.
+    /// </summary>
     public void FinishedSelecting()
     {
+        if (m_selection < 0 || !m_purchaseInfo[m_selection].m_available)
+        {
+            return;
+        }
 
+        PurchaseInfo info = m_purchaseInfo[m_selection];
+        Bootstrap.Instance.PlayfabManager.AddCurrency(info.m_currency, -info.m_cost);
+        if (info.m_weapon != null)
+        {
+            Bootstrap.Instance.PlayfabManager.AddHeadStartReward(PlayfabManager.HeadStartRewards.Weapon, info.m_weapon.CRC.ToString());
+        }
+        else
+        {
+            Bootstrap.Instance.PlayfabManager.AddHeadStartReward(PlayfabManager.HeadStartRewards.Tokens, info.m_tokens.ToString());
+        }
     }
 }

@@ -38,6 +38,7 @@ public class UIWeaponAmmo : MonoBehaviour
         m_ammoImage.fillAmount = 1f;
 
         m_spentAmmoImage.fillAmount = 1f;
+        m_text.text = maxAmmo.ToString();
     }
 
     //Spend ammo

@@ -28,6 +28,23 @@ public class AccountTests
 		}
 	}
 
+	[Fact]
+	public void A1_LogInForAnotherTitleFails()
+	{
+		using (var scene = new Scene())
+		{
+			int failed = 0;
+			System.Action<GlobalEvents.Events> listener = e => failed += e == GlobalEvents.Events.PLAYFAB_FAILED ? 1 : 0;
+			GlobalEvents.Listeners += listener;
+			Bootstrap bootstrap = scene.Bootstrap(true, b => Scene.Set(b.PlayfabManager, "m_titleID", "OTHER"));
+			GlobalEvents.Listeners -= listener;
+
+			Assert.False(bootstrap.PlayfabManager.Connected);
+			Assert.Equal(1, failed);
+			Assert.Equal(PlayFabErrorCode.InvalidTitleId, bootstrap.PlayfabManager.m_connectError);
+		}
+	}
+
 	// Logs in once setUp has changed the title or made the player that the login will find.
 	static Bootstrap LogIn(Scene scene, Action setUp)
 	{
@@ -62,7 +79,7 @@ public class AccountTests
 			Assert.Equal(new[] { 3, 20, 10 }, new[] { b.InventoryManager.CarSlots, b.InventoryManager.NextSlotPrice, b.InventoryManager.MaxSlots });
 			Assert.Equal(new[] { 50, 3, 3, 4 }, new[] { b.AdManager.ShopAdCoins, b.AdManager.MinLevelInterstitials, b.AdManager.GamesBetweenInterstitial, maxDailyGems });
 			Assert.Equal(180f, b.AdManager.TimeBetweenInterstitials);
-			Assert.Equal(new[] { 100, 150, 200 }, new[] { pm.PriceForHeadstart(PlayfabManager.HeadStartRewards.Tokens), pm.PriceForHeadstart(PlayfabManager.HeadStartRewards.Weapon), pm.PriceForHeadstart(PlayfabManager.HeadStartRewards.Shield) });
+			Assert.Equal(new[] { 100, 150, 0 }, new[] { pm.PriceForHeadstart(PlayfabManager.HeadStartRewards.Tokens), pm.PriceForHeadstart(PlayfabManager.HeadStartRewards.Weapon), pm.PriceForHeadstart(PlayfabManager.HeadStartRewards.Shield) });
 			Assert.Equal(new[] { 70, 400, 10, 40 }, new[] { pm.XPPointsForLevel(0), pm.XPPointsForLevel(2), pm.GetTrashXP(1), pm.GetTrashXP(9) });
 			Assert.Equal(new[] { 0, 3, 150 }, new[] { pm.RequiredForCategory(UIGetPrice.ItemID.CHESTCAR1V3), pm.RequiredForCategory(UIGetPrice.ItemID.CHESTCAR3V3), pm.HowManyCoinsForShare });
 			Assert.Equal("Welcome to the city!", pm.TickerBody);
@@ -267,7 +284,7 @@ public class AccountTests
 			pm.AddHeadStartReward(PlayfabManager.HeadStartRewards.Weapon, "Laser");
 			Assert.Equal(new[] { "Weapon", "Laser", "Shield", "" }, pm.GetHeadStartString());
 			Assert.True(pm.HeadStartHaveShield);
-			Assert.Equal(200, pm.PriceForHeadstart(PlayfabManager.HeadStartRewards.Shield));
+			Assert.Equal("HeadStart", pm.PlacementForHeadstart(PlayfabManager.HeadStartRewards.Shield));
 
 			pm.ClearHeadStartRewardsExceptShield();
 			Assert.Equal(new[] { "Shield", "" }, pm.GetHeadStartString());

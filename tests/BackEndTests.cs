@@ -249,7 +249,7 @@ public class BackEndTests
 			bootstrap.gameObject.SendMessage("OnApplicationPause", false);
 			Scene.Frames(3);
 			Assert.Equal("Resumed", pm.TickerBody);
-			Assert.Contains(pm.m_unreadNews, n => n.m_id == "A17");
+			Assert.Equal("A17", Assert.Single(pm.m_unreadNews).m_id);
 			PlayFabClientAPI.Reset();
 		}
 	}

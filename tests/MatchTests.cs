@@ -85,7 +85,7 @@ public class MatchTests
 	}
 
 	[Fact]
-	public void C2_WheelsFindGroundKerbsAndSkidSurfaces()
+	public void C2_CarWheelsFindGroundKerbsAndSkidSurfaces()
 	{
 		using (var scene = new Scene())
 		{
@@ -116,20 +116,18 @@ public class MatchTests
 			GameObject kerb = Box(scene, "Kerb", new Vector3(-1, 0.05f, 1.5f), new Vector3(1, 0.1f, 1), Layers.HigherGround);
 			Box(scene, "Grass", new Vector3(-1, -0.05f, -1.5f), new Vector3(1, 0.1f, 1), Layers.SkidCollision, "Grass");
 
-			bl.UpdateCollision(0.1f);
-			br.UpdateCollision(0.1f);
+			Scene.Frames(1);
 			Assert.True(bl.IsOnGround);
 			Assert.False(br.IsOnGround);
-
-			fl.UpdateCollisionVisual(0.1f);
-			fl.UpdateCollisionVisual(0.1f);
-			fr.UpdateCollisionVisual(0.1f);
 			Assert.True(fl.IsUpOnGutter);
 			Assert.False(fr.IsUpOnGutter);
 			Assert.Equal(0.4f, fl.Node.localPosition.y, 4);
 			Assert.Equal(0.1f, fl.SkidNode.localPosition.y, 4);
+			Assert.Equal(0.4f, Scene.Get<Transform[]>(car, "m_shadowNodes")[0].localPosition.y, 4);
+			Scene.Frames(1);
+			Assert.True(fl.IsUpOnGutter);
 			kerb.SetActive(false);
-			fl.UpdateCollisionVisual(0.1f);
+			Scene.Frames(1);
 			Assert.False(fl.IsUpOnGutter);
 			Assert.Equal(0.3f, fl.Node.localPosition.y, 4);
 			Assert.Equal(0.0f, fl.SkidNode.localPosition.y, 4);
@@ -153,7 +151,6 @@ public class MatchTests
 			Assert.Equal("Skid", skid.name);
 			Assert.Null(skid.GetComponent<SelfDestroy>());
 
-			bl.UpdateCollisionVisual(0.1f);
 			Assert.Equal("Grass", bl.OnGroundType);
 			Assert.Equal(Tags.Ground, br.OnGroundType);
 			var skidParticles = skid.GetComponentsInChildren<ParticleSystem>();
@@ -173,7 +170,7 @@ public class MatchTests
 	}
 
 	[Fact]
-	public void C3_SmashingAPropRewardsTheLocalCar()
+	public void C3_CarSmashesAPropOnceAndIsRewarded()
 	{
 		using (var scene = new Scene())
 		{
@@ -236,7 +233,10 @@ public class MatchTests
 			PhotonNetwork.OnEventCall += listener;
 			try
 			{
-				bench.ThrowObjects(Vector3.forward, 10.0f, car);
+				car.StartAccelerating();
+				Scene.Frames(2);
+				car.SendMessage("OnCollisionEnter", new Collision(bench.GetComponent<BoxCollider>()));
+				car.SendMessage("OnCollisionEnter", new Collision(bench.GetComponent<BoxCollider>()));
 
 				Assert.Equal(Smashable.SmashedState.SMASHED, bench.GetSmashedState);
 				Assert.Equal(100, Scene.Get<int>(car, "m_score"));

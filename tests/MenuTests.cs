@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
+using EasyMobile;
 using PlayFab;
 using UnityEngine;
 using UnityEngine.UI;
@@ -341,11 +342,13 @@ public class MenuTests
 			Assert.Equal("market://details?id=game", Application.LastOpenedURL);
 			Application.platform = platform;
 
-			bootstrap.PlayfabManager.AttemptSetNickname("Ace", (name, ok) => { });
-			Scene.Frames(2);
 			var url = scene.Add<UIGoToURL>("Support");
 			Scene.Set(url, "m_email", "help@example.com");
 			Scene.Set(url, "m_subject", "My car");
+			url.GoToURL();
+			Assert.StartsWith("mailto:help@example.com?subject=:%20My%20car&body=", Application.LastOpenedURL);
+			bootstrap.PlayfabManager.AttemptSetNickname("Ace", (name, ok) => { });
+			Scene.Frames(2);
 			url.GoToURL();
 			Assert.StartsWith("mailto:help@example.com?subject=Ace:%20My%20car&body=", Application.LastOpenedURL);
 			Assert.Contains("Player%20ID:%20" + bootstrap.PlayfabManager.PlayFabID, Application.LastOpenedURL);
@@ -393,13 +396,42 @@ public class MenuTests
 			Assert.True(Scene.Get<GameObject>(buttons[0], "m_tick").activeSelf);
 			Assert.True(Scene.Get<Button3D>(buttons[0], "m_button").isDisabled);
 
-			buttons[2].AdCallback(false);
+			buttons[2].Select();
+			Scene.Frames(2);
 			Assert.False(playfab.HeadStartHaveShield);
-			buttons[2].AdCallback(true);
+			Advertising.MakeRewardedAdReady("HeadStart", true);
+			buttons[2].Select();
+			Scene.Frames(2);
 			Assert.True(playfab.HeadStartHaveShield);
+			Assert.Equal(20, playfab.GetCurrency("CN"));
 
 			offer.gameObject.SetActive(false);
 			Assert.Equal(120, playfab.GetCurrency("CN"));
+		}
+	}
+
+	[Fact]
+	public void D9_HeadStartPopUpSpendsTheChosenOption()
+	{
+		using (var scene = new Scene())
+		{
+			PlayfabManager playfab = scene.Bootstrap().PlayfabManager;
+			playfab.SetCurrency("CN", 120);
+			playfab.SetCurrency("GM", 10);
+			var offer = scene.Add<UIStartPurchase>("Offer", false);
+			var weapon = Scene.Asset<WeaponProperties>("Laser");
+			offer.Popup(new List<UIStartPurchase.PurchaseInfo>
+			{
+				new UIStartPurchase.PurchaseInfo { m_currency = "CN", m_cost = 100, m_tokens = 3, m_available = true },
+				new UIStartPurchase.PurchaseInfo { m_currency = "GM", m_cost = 4, m_weapon = weapon, m_available = true },
+			});
+			offer.FinishedSelecting();
+			Assert.Empty(playfab.GetHeadStartString());
+
+			offer.SelectItem(1);
+			offer.FinishedSelecting();
+			Assert.Equal(new[] { 120, 6 }, new[] { playfab.GetCurrency("CN"), playfab.GetCurrency("GM") });
+			Assert.Equal(new[] { "Weapon", weapon.CRC.ToString() }, playfab.GetHeadStartString());
 		}
 	}
 

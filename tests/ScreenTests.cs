@@ -74,6 +74,28 @@ public class ScreenTests
 		}
 	}
 
+	// The results screen as the scene holds it, with its menu, showroom and display-car builder.
+	static UIResultsScreen2 Results(Scene scene)
+	{
+		GameObject root = scene.New("Results", false);
+		var menu = Child<MenuController>(root.transform, "Menu");
+		menu.m_showroomController = Child<ShowroomController>(menu, "Showroom");
+		var rewardController = Child<UIRewardController>(root.transform, "Rewards");
+		Scene.Set(rewardController, "m_carPrefab", Child<Car>(rewardController, "CarPrefab", false));
+		var screen = Child<UIResultsScreen2>(root.transform, "Screen", false);
+		Scene.Set(screen, "m_menuController", menu);
+		Scene.Set(screen, "m_rewardController", rewardController);
+		Scene.Set(screen, "m_xpField", Child<UIXPField>(screen, "XP"));
+		Scene.Set(screen, "m_carContainer", Child<UICarSubMenu>(screen, "Container", false));
+		Scene.Set(screen, "m_cam", Child<UICameraShakeable>(screen, "Cam"));
+		Scene.Set(screen, "m_camShake", Scene.Asset<ForceEffect>("Shake"));
+		Scene.Set(screen, "m_carScaleTime", 0.1f);
+		Scene.Set(screen, "m_animateTime", 0.1f);
+		screen.gameObject.SetActive(true);
+		root.SetActive(true);
+		return screen;
+	}
+
 	[Fact]
 	public void D24_ResultsCountUpThenNextPaysOut()
 	{
@@ -90,22 +112,8 @@ public class ScreenTests
 			rewards.Killed.Add(new CarInstanceDefinition(Model(bootstrap)) { m_playerName = "Ann" });
 			rewards.Killed.Add(new CarInstanceDefinition(Model(bootstrap)) { m_playerName = "Bob" });
 
-			GameObject root = scene.New("Results", false);
-			var menu = Child<MenuController>(root.transform, "Menu");
-			menu.m_showroomController = Child<ShowroomController>(menu, "Showroom");
-			var rewardController = Child<UIRewardController>(root.transform, "Rewards");
-			Scene.Set(rewardController, "m_carPrefab", Child<Car>(rewardController, "CarPrefab", false));
-			var screen = Child<UIResultsScreen2>(root.transform, "Screen", false);
-			Scene.Set(screen, "m_menuController", menu);
-			Scene.Set(screen, "m_rewardController", rewardController);
-			Scene.Set(screen, "m_xpField", Child<UIXPField>(screen, "XP"));
-			Scene.Set(screen, "m_carContainer", Child<UICarSubMenu>(screen, "Container", false));
-			Scene.Set(screen, "m_cam", Child<UICameraShakeable>(screen, "Cam"));
-			Scene.Set(screen, "m_camShake", Scene.Asset<ForceEffect>("Shake"));
-			Scene.Set(screen, "m_carScaleTime", 0.1f);
-			Scene.Set(screen, "m_animateTime", 0.1f);
-			screen.gameObject.SetActive(true);
-			root.SetActive(true);
+			UIResultsScreen2 screen = Results(scene);
+			var menu = Scene.Get<MenuController>(screen, "m_menuController");
 			Assert.Same(Scene.Get<GameObject>(screen, "m_jazz"), menu.m_showroomController.m_jazz);
 			int coins = playfab.GetCurrency("CN");
 
@@ -140,6 +148,21 @@ public class ScreenTests
 			screen.StartTickupAdReward();
 			Scene.Frames(60);
 			Assert.Equal("+" + (120 + bootstrap.AdManager.ShopAdCoins), Scene.Get<Text>(screen, "m_coinsText").text);
+		}
+	}
+
+	[Fact]
+	public void D24_ResultsShowTheCarThatWreckedThePlayerOnce()
+	{
+		using (var scene = new Scene())
+		{
+			Bootstrap bootstrap = scene.Bootstrap();
+			bootstrap.RewardManager.Killer = new CarInstanceDefinition(Model(bootstrap)) { m_playerName = "Cat" };
+			bootstrap.RewardManager.m_rewardsToGive.AddRange(new[] { new RewardInstance(), new RewardInstance() });
+			UIResultsScreen2 screen = Results(scene);
+			screen.StartAnimating();
+			Assert.Equal("Wrecked By:", Scene.Get<Text>(screen, "m_wreckedByText").text);
+			Assert.Equal(2, screen.transform.parent.GetComponentsInChildren<Car>(true).Length);
 		}
 	}
 
@@ -439,6 +462,7 @@ public class ScreenTests
 			ammo.Refill(10);
 			Assert.Equal(10, ammo.Ammo);
 			Assert.Equal((1f, 1f), (bar.fillAmount, spent.fillAmount));
+			Assert.Equal("10", Scene.Get<Text>(ammo, "m_text").text);
 		}
 	}
 

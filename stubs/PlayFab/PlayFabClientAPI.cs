@@ -1,6 +1,7 @@
 // Stand-in for the PlayFab client API (PlayFab.PlayFabClientAPI): the game's back end is not
-// rebuilt. This is a plain in-memory title (title data, catalogue, news and starting currencies,
-// loaded from PlayFab/title.json beside the program) and in-memory players keyed by custom id.
+// rebuilt. This is a plain in-memory title (its id, title data, catalogue, news and starting
+// currencies, loaded from PlayFab/title.json beside the program) and in-memory players keyed by
+// custom id; a login for another title id is refused.
 // Every call answers on a later engine frame, in request order, handing the request's custom data
 // to the result or error. CloudScript functions are whatever a test or the host registers with
 // RegisterCloudScript. Receipts are refused unless a test sets AcceptReceipts; Facebook calls
@@ -18,6 +19,7 @@ namespace PlayFab
 {
 	public class PlayFabTitle
 	{
+		public string TitleId;
 		public Dictionary<string, int> Currencies = new Dictionary<string, int>();
 		public Dictionary<string, string> TitleData = new Dictionary<string, string>();
 		public List<CatalogItem> Catalog = new List<CatalogItem>();
@@ -77,6 +79,8 @@ namespace PlayFab
 		{
 			Answer(null, resultCallback, errorCallback, () =>
 			{
+				if (request.TitleId != Title.TitleId)
+					throw new Failure(PlayFabErrorCode.InvalidTitleId, "Invalid title id");
 				PlayFabPlayer player;
 				if (!Players.TryGetValue(request.CustomId, out player))
 				{

@@ -15,6 +15,7 @@ namespace PlayFab
 	public enum PlayFabErrorCode
 	{
 		Unknown,
+		InvalidTitleId,
 		InvalidParams,
 		AccountNotFound,
 		NotAuthenticated,

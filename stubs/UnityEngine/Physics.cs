@@ -121,6 +121,13 @@ namespace UnityEngine
 		public Rigidbody rigidbody { get { return collider == null ? null : collider.attachedRigidbody; } }
 	}
 
+	// What a contact message (OnCollisionEnter) hands on: the collider that was met. The host sends it.
+	public class Collision
+	{
+		public Collision(Collider collider) { this.collider = collider; }
+		public Collider collider { get; private set; }
+	}
+
 	public static class Physics
 	{
 		public const int DefaultRaycastLayers = ~(1 << 2);
