@@ -12,12 +12,12 @@ public class PlayerSpawner : MonoBehaviour
 	public bool m_isDebugSpawner = false;
 
 	/// <summary>
-	/// Packs x and z at 0.1 precision, e.g. (12.34, 5.67) gives 123 * 1000 + 56 = 123056. A z of
-	/// 100 or more, or a negative z, can collide with another spawner.
+	/// Packs x and z at 0.1 precision, e.g. (12.34, 5.67) gives 123 * 100000 + 56 = 12300056, so
+	/// spots with z under 5000 units either side of zero never collide.
 	/// </summary>
 	public int GetUniqueID()
 	{
-		return (int)(transform.position.x * 10) * 1000 + (int)(transform.position.z * 10);
+		return (int)(transform.position.x * 10) * 100000 + (int)(transform.position.z * 10);
 	}
 
 	void Start()

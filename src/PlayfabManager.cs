@@ -650,8 +650,8 @@ public class PlayfabManager : MonoBehaviour
     private void OnPhotonAuthenticationSuccess(GetPhotonAuthenticationTokenResult result)
     {
         m_photonReceived = true;
-        CheckGotAllData();
         m_authToken = result.PhotonCustomAuthenticationToken;
+        CheckGotAllData();
     }
 
     private void OnPhotonAuthenticationError(PlayFabError error)
@@ -734,7 +734,7 @@ public class PlayfabManager : MonoBehaviour
         public static readonly Statistic BoughtArmor1 = new Statistic() { ID = "UA1" };
         public static readonly Statistic BoughtArmor2 = new Statistic() { ID = "UA2" };
         public static readonly Statistic BoughtEagleEye1 = new Statistic() { ID = "UE1" };
-        public static readonly Statistic BoughtEagleEye2 = new Statistic() { ID = "UE1" };
+        public static readonly Statistic BoughtEagleEye2 = new Statistic() { ID = "UE2" };
         public static readonly Statistic BoughtTimedDamage = new Statistic() { ID = "UTD" };
         public static readonly Statistic BoughtTimedPoints = new Statistic() { ID = "UTP" };
     }
@@ -883,6 +883,7 @@ public class PlayfabManager : MonoBehaviour
     private void BuildCarHistory(string data)
     {
         m_carCategoriesPurchased.Clear();
+        m_carHistory.Clear();
         JSONObject list = new JSONObject(data);
         for (int i = 0; i < list["C"].list.Count; ++i)
         {
@@ -1035,7 +1036,7 @@ public class PlayfabManager : MonoBehaviour
 		{
 			cost += PriceForHeadstart(item.Key);
 		}
-		SetCurrency("CN", GetCurrency("CN") + cost);
+		SetCurrency("CN", GetCurrency("CN") - cost);
 	}
     public bool HeadStartHaveShield
     {
@@ -1502,6 +1503,7 @@ public class PlayfabManager : MonoBehaviour
         {
             Debug.Log(result.Error.Message);
             Debug.Log(result.Error.StackTrace);
+            return;
         }
         JsonObject jsonResult = (JsonObject)result.FunctionResult;
         object newID = null;

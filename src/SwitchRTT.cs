@@ -26,7 +26,8 @@ public class SwitchRTT : MonoBehaviour
 			GUI.depth = -1000;
 			GUI.DrawTexture(new Rect(curveValue, 0, m_texture.width, m_texture.height), m_texture);
 
-			if (m_animated)
+			// OnGUI runs for several events a frame; the timer moves on once, at the repaint.
+			if (m_animated && Event.current.type == EventType.Repaint)
 			{
 				m_currentBackToMenuTime += Time.deltaTime;
 

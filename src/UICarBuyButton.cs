@@ -451,10 +451,10 @@ public class UICarBuyButton : MonoBehaviour
         m_barFillSFX.Play();
         //Update the progress in the save data
         m_previousUnlockProgress = Bootstrap.Instance.PlayfabManager.BoughtFromCategory(m_itemID);
-        // With a locked previous requirement, the stored progress is set to full so later enables
-        // see no further increase to animate.
+        // With a locked previous requirement, the stored progress is zero, as OnEnable counts it,
+        // so the bar ticks up once the previous category unlocks.
         if (m_previousRequirement != null && !m_previousRequirement.IsUnlocked())
-            m_previousUnlockProgress = Bootstrap.Instance.PlayfabManager.RequiredForCategory(m_itemID);
+            m_previousUnlockProgress = 0;
 
         // Stored before the animation runs, so leaving the screen mid-tick does not replay it on
         // return.

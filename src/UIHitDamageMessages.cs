@@ -92,6 +92,11 @@ public class UIHitDamageMessages : MonoBehaviour {
 	void OnEnable() {
 		// The template lives in the scene and is only cloned, so it must never show on its own.
 		m_template.gameObject.SetActive(false);
+		// Numbers whose coroutines stopped when this was disabled are removed.
+		foreach (UIHitNumber number in m_hitPositions) {
+			Destroy(number.gameObject);
+		}
+		m_hitPositions.Clear();
 	}
 
 	public void CreateMessage(int damage, WeaponInstance.HitType hitType) {

@@ -202,6 +202,7 @@ public class UILevelUpSequence : MonoBehaviour {
                 timer += Time.deltaTime;
 				yield return null;
 			}
+			m_progressBar.fillAmount = Bootstrap.Instance.PlayfabManager.XPProgress;
 			m_progressText.text = Bootstrap.Instance.PlayfabManager.XPCurrentPoints + "/" + Bootstrap.Instance.PlayfabManager.XPPointsForLevel(Bootstrap.Instance.PlayfabManager.XPLevel);
 		}
 
@@ -333,6 +334,7 @@ public class UILevelUpSequence : MonoBehaviour {
 			timer += Time.deltaTime;
 			yield return null;
 		}
+		newScreen.localPosition = Vector3.zero;
 
 		// m_currentScreen is destroyed, so the first call removes the level info screen.
 		Destroy (m_currentScreen.gameObject);

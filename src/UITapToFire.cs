@@ -32,7 +32,8 @@ public class UITapToFire : MonoBehaviour
 
     /// <summary>
     /// Without continue-until-fired, each Show re-arms two extra cycles, giving three pulses in
-    /// all; a Show during a running pulse only resets that count.
+    /// all; a Show during a running pulse only resets that count, and a Show after Hide restarts
+    /// the pulse.
     /// </summary>
     public void Show()
     {
@@ -44,6 +45,7 @@ public class UITapToFire : MonoBehaviour
         if (!m_showingMessage)
         {
             m_showingMessage = true;
+            StopAllCoroutines();
             StartCoroutine(StartMessage());
         }
     }

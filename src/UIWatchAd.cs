@@ -44,7 +44,7 @@ public class UIWatchAd : MonoBehaviour
             return;
         }
 
-        m_adButton.isDisabled = false;
+        m_adButton.isDisabled = m_waitingForResult;
 
         if (m_watchText != null)
         {

@@ -51,6 +51,12 @@ public class UIWeaponAmmo : MonoBehaviour
         // shows 0.7 at once and again after the delay.
         StartCoroutine(DelayedMove((float)m_currentAmmo / (float)m_maxAmmo));
         m_text.text = m_currentAmmo.ToString();
+
+        if (!isLowAmmo && m_currentAmmo <= m_lowAmmoTrigger)
+        {
+            isLowAmmo = true;
+            StartCoroutine(LowAmmo());
+        }
     }
 
     public int Ammo

@@ -45,6 +45,15 @@ public class UIXPField : MonoBehaviour
         }
     }
 
+    private void OnDisable()
+    {
+        // The bar animation ends with this object, so its gain sound does too.
+        if (m_loopLink != null)
+        {
+            m_loopLink.Stop();
+        }
+    }
+
     public void AnimateBarFill()
     {
         

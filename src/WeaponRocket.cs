@@ -127,7 +127,10 @@ public class WeaponRocket : MonoBehaviour
 		{
 			if (m_hitType == WeaponInstance.HitType.Miss)
 			{
-				VisualDestroy();
+				if (!VisualDestroy())
+				{
+					return;
+				}
 				var explosion = m_definition.m_missExplosion;
 				if (other.tag == Tags.Walls || other.tag == Tags.AIWalls)
 				{

@@ -123,8 +123,8 @@ public class WeaponTracer : MonoBehaviour
 		if (distance < m_definition.m_maxTracerLength && beamLength >= distance)
 		{
 			float factor = (beamLength/totalDistance);
-			// Short shots shrink from 1 to 0 over the second half of travel.
-			beamLength = 1.0f - ((factor - 0.5f) * 2.0f);
+			// Short shots shrink from the distance to 0 over the second half of travel.
+			beamLength = (1.0f - ((factor - 0.5f) * 2.0f)) * distance;
 		}
 		else if (distance >= m_definition.m_maxTracerLength && beamLength >= distance)
 		{
@@ -140,9 +140,8 @@ public class WeaponTracer : MonoBehaviour
 
 		m_rayDistance += Time.deltaTime * m_definition.m_tracerSpeed;
 
-		// The hit effect plays once, when the head reaches the destination at half of total
-		// travel.
-		if (!m_playedVHit && m_rayDistance >= totalDistance / 2.0f)
+		// The hit effect plays once, when the head reaches the destination.
+		if (!m_playedVHit && m_rayDistance >= distance)
 		{
 			m_playedVHit = true;
 			if(m_target != null)

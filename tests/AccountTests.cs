@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using EasyMobile;
 using PlayFab;
+using PlayFab.ClientModels;
 using PlayFab.Json;
 using UnityEngine;
 using Xunit;
@@ -25,6 +26,15 @@ public class AccountTests
 			Assert.Equal(1, connected);
 			Assert.Equal(PlayFabClientAPI.Players[PlayerPrefs.GetString("ID")].PlayFabId, bootstrap.PlayfabManager.PlayFabID);
 			Assert.Single(bootstrap.InventoryManager.CarList);
+
+			// A Photon token that answers after the rest of the login data is set when the event fires.
+			string token = null;
+			listener = e => token = e == GlobalEvents.Events.PLAYFAB_PHOTON_AUTHENTICATED ? bootstrap.PlayfabManager.AuthToken : token;
+			GlobalEvents.Listeners += listener;
+			Scene.Set(bootstrap.PlayfabManager, "m_connected", false);
+			typeof(PlayfabManager).GetMethod("OnPhotonAuthenticationSuccess", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(bootstrap.PlayfabManager, new object[] { new GetPhotonAuthenticationTokenResult() { PhotonCustomAuthenticationToken = "late" } });
+			GlobalEvents.Listeners -= listener;
+			Assert.Equal("late", token);
 		}
 	}
 
@@ -285,6 +295,9 @@ public class AccountTests
 			Assert.Equal(new[] { "Weapon", "Laser", "Shield", "" }, pm.GetHeadStartString());
 			Assert.True(pm.HeadStartHaveShield);
 			Assert.Equal("HeadStart", pm.PlacementForHeadstart(PlayfabManager.HeadStartRewards.Shield));
+			pm.SetCurrency("CN", 200);
+			pm.TakeCostForHeadStart();
+			Assert.Equal(50, pm.Coins);
 
 			pm.ClearHeadStartRewardsExceptShield();
 			Assert.Equal(new[] { "Shield", "" }, pm.GetHeadStartString());

@@ -407,11 +407,16 @@ public class MatchTests
 			var debug = scene.Add<PlayerSpawner>("Debug");
 			debug.transform.position = new Vector3(30, 0, 5);
 			debug.m_isDebugSpawner = true;
+			var north = scene.Add<PlayerSpawner>("North");
+			north.transform.position = new Vector3(9, 0, 1005);
 			Car car = NewCar(scene, "Player", Vector3.zero, true);
 			Scene.Frames(1);
 
 			Assert.Equal(east.transform.position, PlayerSpawner.GetClosestPos(new Vector3(19, 0, 0)));
 			Assert.Same(debug.transform, PlayerSpawner.GetDebugSpawner());
+			Assert.Equal(north.transform.position, PlayerSpawner.GetClosestPos(new Vector3(9, 0, 1000)));
+			Object.Destroy(north.gameObject);
+			Scene.Frames(1);
 			car.TeleportToE();
 			Assert.Equal(debug.transform.position, car.transform.position);
 
@@ -700,7 +705,9 @@ public class MatchTests
 			Assert.Equal(1.5f, tracer.transform.localScale.z, 3);
 			Assert.Equal(2.0f, tracer.transform.position.z, 2);
 			Assert.Equal(0, Played("WeaponLaserHit"));
-			Scene.Frames(13);
+			Scene.Frames(5);
+			Assert.Equal(0, Played("WeaponLaserHit"));
+			Scene.Frames(8);
 			Assert.Equal(1, Played("WeaponLaserHit"));
 			Assert.Equal(10.0f, tracer.transform.position.z, 3);
 			Assert.Equal(0.833f, tracer.transform.localScale.z, 2);
@@ -711,6 +718,14 @@ public class MatchTests
 			Assert.Equal(1, Played("WeaponLaserHit"));
 			Assert.False(tracer.gameObject.activeSelf);
 			Assert.Same(game.transform, tracer.transform.parent);
+
+			// A shot shorter than the longest beam shrinks from its full length.
+			weapon.m_maxTracerLength = 20;
+			source.m_currentWeapon.Fire();
+			Scene.Frames(19);
+			Assert.Equal(8.0f, tracer.transform.localScale.z, 2);
+			Scene.Frames(75);
+			Assert.False(tracer.gameObject.activeSelf);
 
 			source.m_currentWeapon.Fire();
 			Assert.True(tracer.gameObject.activeSelf);

@@ -57,7 +57,10 @@ namespace UnityEngine
 			foreach (var b in behaviours)
 				b.RunInvokes();
 			RunMessage(behaviours, "LateUpdate");
+			Event.current = new Event() { type = EventType.Layout };
+			RunMessage(behaviours, "OnGUI");
 			GUI.s_drawn.Clear();
+			Event.current.type = EventType.Repaint;
 			RunMessage(behaviours, "OnGUI");
 			foreach (var b in behaviours)
 				b.StepCoroutines(true);

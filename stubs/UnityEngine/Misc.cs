@@ -1,6 +1,6 @@
 // Stand-in for Unity's engine API (UnityEngine): Time, PlayerPrefs (in memory for the process), Debug
 // (to the console), a fixed-size Screen, Input that a test presses, Application, SystemInfo,
-// QualitySettings, WWW.EscapeURL and GUI (draws recorded).
+// QualitySettings, WWW.EscapeURL, GUI (draws recorded) and the GUI Event of each OnGUI pass.
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
@@ -147,5 +147,14 @@ namespace UnityEngine
 		public static KeyValuePair<Rect, Texture>[] DrawnTextures { get { return s_drawn.ToArray(); } }
 
 		public static void DrawTexture(Rect position, Texture image) { s_drawn.Add(new KeyValuePair<Rect, Texture>(position, image)); }
+	}
+
+	public enum EventType { Repaint, Layout }
+
+	// The host sends OnGUI twice a frame, a layout pass and then a repaint pass, as Unity does.
+	public class Event
+	{
+		public static Event current { get; internal set; }
+		public EventType type { get; internal set; }
 	}
 }
