@@ -41,9 +41,9 @@ public class CarSpring
             m_currentValue < -5.0f || m_currentValue > 5.0f ||
             m_desiredValue < -5.0f || m_desiredValue > 5.0f;
     }
-    public void SetDesired(float val)
+    public void SetDesired(float desiredValue)
     { 
-        m_desiredValue = val;
+        m_desiredValue = desiredValue;
     }
 
     //physics spring change velocity methods

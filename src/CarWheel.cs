@@ -41,7 +41,7 @@ public class CarWheel
     private Car m_parent;
     private Transform m_node;
     private Transform m_skidNode, m_shadowNode;
-    private string m_groundType = "Ground";
+    private string m_groundType = Tags.Ground;
     private bool m_isUpOnGutter;
     private Vector3 m_nodeStartPosition, m_skidNodeStartPosition;
     private bool m_isOnGround;
@@ -109,7 +109,7 @@ public class CarWheel
     {
         Ray ray = new Ray(SkidNodePosition + new Vector3(0.0f, m_parent.SuspensionSettings.m_gutterHeight), Vector3.down);
 
-        m_isOnGround = Physics.Raycast(ray, m_parent.SuspensionSettings.m_gutterHeight * 2.0f, (1 << 8) | (1 << 9));
+        m_isOnGround = Physics.Raycast(ray, m_parent.SuspensionSettings.m_gutterHeight * 2.0f, (1 << Layers.Ground) | (1 << Layers.HigherGround));
     }
 
     public void SetSpecialParticle(Transform particle)
@@ -128,7 +128,7 @@ public class CarWheel
             m_specialParticleNode = GameObject.Instantiate(particle,
                                    m_node.transform.position + particle.transform.position,
                                    m_node.rotation * particle.rotation,
-                                   m_node) as Transform;
+                                   m_node);
         }
     }
 

@@ -18,7 +18,7 @@ public class RoadManager : MonoBehaviour
 		if (m_roadInfo == null)
 			return;
 
-		for (int i = 0; i < m_roadInfo.transform.childCount; i++)
+		for (int i = 0; i < m_roadInfo.childCount; i++)
 		{
 			var t = m_roadInfo.GetChild(i);
 			if (!t.name.StartsWith("Road_"))
@@ -49,7 +49,7 @@ public class RoadManager : MonoBehaviour
 	public string GetRoadName(Vector3 position, float angle, float maxDistance)
 	{
 		string bestName = string.Empty;
-		var bestAngle = float.MaxValue;
+		var bestAngleDiff = float.MaxValue;
 		var pos = new Vector2(position.x, position.z);
 
 		var idx = 0;
@@ -64,18 +64,18 @@ public class RoadManager : MonoBehaviour
 			}
 
 			var diff = Mathf.DeltaAngle(road.angle, angle);
-			if (Mathf.Abs(diff) < bestAngle)
+			if (Mathf.Abs(diff) < bestAngleDiff)
 			{
-				bestAngle = Mathf.Abs(diff);
+				bestAngleDiff = Mathf.Abs(diff);
 				bestName = m_roadNames[idx];
 			}
 
 			// Roads have no direction, so driving the opposite way along one counts as a match
 			// too.
 			diff = Mathf.DeltaAngle(road.angle, angle + 180);
-			if (Mathf.Abs(diff) < bestAngle)
+			if (Mathf.Abs(diff) < bestAngleDiff)
 			{
-				bestAngle = Mathf.Abs(diff);
+				bestAngleDiff = Mathf.Abs(diff);
 				bestName = m_roadNames[idx];
 			}
 
@@ -91,8 +91,8 @@ public class RoadManager : MonoBehaviour
 	/// </summary>
 	public float GetCorrectionAngle(Vector3 position, float angle, float maxDistance, float maxAngle)
 	{
-		var bestDiff = float.MaxValue;
-		var bestAngle = float.MaxValue;
+		var bestHeading = float.MaxValue;
+		var bestAngleDiff = float.MaxValue;
 		// Squared so that it can be compared with sqrMagnitude without a square root.
 		maxDistance *= maxDistance;
 
@@ -107,32 +107,32 @@ public class RoadManager : MonoBehaviour
 				continue;
 
 			var diff = Mathf.Abs(Mathf.DeltaAngle(road.angle, angle));
-			if (diff < maxAngle && diff < bestAngle)
+			if (diff < maxAngle && diff < bestAngleDiff)
 			{
-				bestAngle = diff;
-				bestDiff = road.angle;
+				bestAngleDiff = diff;
+				bestHeading = road.angle;
 			}
 			else
 			{
 				diff = Mathf.Abs(Mathf.DeltaAngle(road.angle, angle + 180));
-				if (diff < maxAngle && diff < bestAngle)
+				if (diff < maxAngle && diff < bestAngleDiff)
 				{
-					bestAngle = diff;
+					bestAngleDiff = diff;
 					// A reverse match snaps to the opposite heading, e.g. a road at 30 driven at
 					// 205 gives -150, which becomes 210.
-					bestDiff = road.angle - 180;
+					bestHeading = road.angle - 180;
 				}
 			}
 		}
 
-		if (bestDiff != float.MaxValue)
+		if (bestHeading != float.MaxValue)
 		{
-			if (bestDiff < 0)
-				bestDiff += 360;
-			else if (bestDiff > 360)
-				bestDiff -= 360;
+			if (bestHeading < 0)
+				bestHeading += 360;
+			else if (bestHeading > 360)
+				bestHeading -= 360;
 		}
 
-		return bestDiff;
+		return bestHeading;
 	}
 }

@@ -106,7 +106,7 @@ public class SROptions
     {
         // Unlike the other events this one passes new RaiseEventOptions() rather than
         // RaiseEventOptions.Default.
-        PhotonNetwork.RaiseEvent((byte)56, null, true, new RaiseEventOptions());
+        PhotonNetwork.RaiseEvent(56, null, true, new RaiseEventOptions());
     }
 
     bool m_allInventoryItems;

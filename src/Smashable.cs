@@ -101,9 +101,9 @@ public class Smashable : MonoBehaviour
 		return m_guid;
 	}
 
-	public void SetGemSpawner(bool b)
+	public void SetGemSpawner(bool isGemSpawner)
 	{
-		m_gemSpawner = b;
+		m_gemSpawner = isGemSpawner;
 	}
 
 	//actually smash the debris, when the car hits it
@@ -149,9 +149,9 @@ public class Smashable : MonoBehaviour
 			m_smashProps.m_hitForceEffect.Apply(collidingCar, forceAmount * m_collisionImpact);
 		}
 
-		foreach (Rigidbody r in m_physicsObjects)
+		foreach (Rigidbody debris in m_physicsObjects)
 		{
-			r.gameObject.SetActive(true);
+			debris.gameObject.SetActive(true);
 
 			float debrisForce = forceAmount * m_smashProps.m_debrisDirectionForceMultiplier.Random();
 			Vector3 debrisDirection = new Vector3(m_smashProps.m_debrisDirectionJitter.Random(),
@@ -160,14 +160,14 @@ public class Smashable : MonoBehaviour
 
 			debrisDirection += forceDirection;
 
-			r.AddTorque(m_smashProps.m_rotationJitter.Random(),
+			debris.AddTorque(m_smashProps.m_rotationJitter.Random(),
 				m_smashProps.m_rotationJitter.Random(),
 				m_smashProps.m_rotationJitter.Random());
 
-			r.AddForce(debrisForce * debrisDirection);
-			r.AddExplosionForce(m_smashProps.m_explosiveForce.Random(), m_explosiveForceLocationVector + transform.position, m_smashProps.m_explosiveForceRadius);
+			debris.AddForce(debrisForce * debrisDirection);
+			debris.AddExplosionForce(m_smashProps.m_explosiveForce.Random(), m_explosiveForceLocationVector + transform.position, m_smashProps.m_explosiveForceRadius);
 
-			StartCoroutine(ScaleDebris(r));
+			StartCoroutine(ScaleDebris(debris));
 		}
 
 		m_smashableMesh.enabled = false;
@@ -261,16 +261,16 @@ public class Smashable : MonoBehaviour
 	/// Shrinks the debris along m_debrisScale over a random time, flashing white at the start, then
 	/// hides it and restores its local pose for the next smash.
 	/// </summary>
-	private IEnumerator ScaleDebris(Rigidbody r)
+	private IEnumerator ScaleDebris(Rigidbody debris)
 	{
 		float timer = 0;
-		float debrisTimer = m_smashProps.m_debrisTime.Random();
-		Vector3 startScale = r.transform.localScale;
-		Quaternion startRotation = r.transform.localRotation;
-		Vector3 startPosition = r.transform.localPosition;
-		MeshRenderer meshRenderer = r.gameObject.GetComponent<MeshRenderer>();
+		float debrisTime = m_smashProps.m_debrisTime.Random();
+		Vector3 startScale = debris.transform.localScale;
+		Quaternion startRotation = debris.transform.localRotation;
+		Vector3 startPosition = debris.transform.localPosition;
+		MeshRenderer meshRenderer = debris.gameObject.GetComponent<MeshRenderer>();
 
-		while (timer < debrisTimer)
+		while (timer < debrisTime)
 		{
 			if (timer < m_smashProps.m_whiteFlashTime && meshRenderer.sharedMaterial != m_smashProps.m_whiteFlashMaterial)
 			{
@@ -281,16 +281,16 @@ public class Smashable : MonoBehaviour
 				meshRenderer.sharedMaterial = m_originalMaterial;
 			}
 
-			r.transform.localScale = Vector3.Lerp(Vector3.zero, startScale, m_smashProps.m_debrisScale.Evaluate(timer / debrisTimer));
+			debris.transform.localScale = Vector3.Lerp(Vector3.zero, startScale, m_smashProps.m_debrisScale.Evaluate(timer / debrisTime));
 			timer += Time.deltaTime;
 			yield return null;
 		}
-		r.gameObject.SetActive(false);
-		r.transform.localScale = startScale;
-		r.transform.localRotation = startRotation;
-		r.transform.localPosition = startPosition;
-		r.velocity = Vector3.zero;
-		r.angularVelocity = Vector3.zero;
+		debris.gameObject.SetActive(false);
+		debris.transform.localScale = startScale;
+		debris.transform.localRotation = startRotation;
+		debris.transform.localPosition = startPosition;
+		debris.velocity = Vector3.zero;
+		debris.angularVelocity = Vector3.zero;
 	}
 
 	/// <summary>

@@ -86,18 +86,18 @@ public class SmashableMaster : MonoBehaviour
 	/// </summary>
 	public float ClosestGemDistance()
 	{
-		var closestDistance = float.MaxValue;
+		var closestSqrDistance = float.MaxValue;
 		if (Car.LocalPlayerCar != null)
 		{
 			for (int i = 0; i < m_gemMarkers.Count; ++i)
 			{
 				if (m_gemMarkers[i].GetSmashedState == Smashable.SmashedState.ALIVE)
 				{
-					closestDistance = Mathf.Min(closestDistance, (Car.LocalPlayerCar.transform.position - m_gemMarkers[i].transform.position).sqrMagnitude);
+					closestSqrDistance = Mathf.Min(closestSqrDistance, (Car.LocalPlayerCar.transform.position - m_gemMarkers[i].transform.position).sqrMagnitude);
 				}
 			}
 		}
-		return closestDistance;
+		return closestSqrDistance;
 	}
 
 	/// <summary>

@@ -85,32 +85,32 @@ public class UICarSalePodium : MonoBehaviour
     }
 
     //Swap out cars on podium
-    private IEnumerator ChangeCar(UILoadDisplayCar ldc)
+    private IEnumerator ChangeCar(UILoadDisplayCar displayCar)
     {
         // The shared index advances once per swap, so the two display cars step through the list
         // alternately.
         m_currindex = (m_currindex + 1) % m_carToLoad.Length;
 
-        Vector3 origScale = ldc.transform.localScale;
+        Vector3 origScale = displayCar.transform.localScale;
         float time = 0;
         while (time < m_transitionTime)
         {
-            ldc.transform.localScale = Vector3.LerpUnclamped(origScale, origScale * 0.6f, m_transitionCurve.Evaluate(time / m_transitionTime));
+            displayCar.transform.localScale = Vector3.LerpUnclamped(origScale, origScale * 0.6f, m_transitionCurve.Evaluate(time / m_transitionTime));
             time += Time.deltaTime;
             yield return null;
         }
         // The model is replaced at the smallest scale, between the shrink and the grow.
-        ldc.UpdateCar(m_carToLoad[m_currindex]);
+        displayCar.UpdateCar(m_carToLoad[m_currindex]);
 
         time = 0;
         while (time < m_transitionTime)
         {
-            ldc.transform.localScale = Vector3.LerpUnclamped(origScale, origScale * 0.6f, m_transitionCurve.Evaluate(1- (time / m_transitionTime)));
+            displayCar.transform.localScale = Vector3.LerpUnclamped(origScale, origScale * 0.6f, m_transitionCurve.Evaluate(1- (time / m_transitionTime)));
             time += Time.deltaTime;
             yield return null;
         }
         // Restores the exact scale, because the grow loop stops on the last frame's value.
-        ldc.transform.localScale = origScale;
+        displayCar.transform.localScale = origScale;
     }
 
 }

@@ -48,10 +48,10 @@ public class UICarsUnlocked : MonoBehaviour
 
         // Sorted by localisation key, not by the translated text, so the order is the same in
         // every language.
-        var orderdCars = carsArrayToSort.OrderBy(w => w.m_localisationName);
+        var orderedCars = carsArrayToSort.OrderBy(w => w.m_localisationName);
 
         //Instatiate logo componets for prefabs and set them up with correct sprites and materials from databse
-        foreach (CarMakeAndModel car in orderdCars)
+        foreach (CarMakeAndModel car in orderedCars)
         {
             // Ignored cars are left out of both the grid and the total.
             if (car.m_ignoreAndDontUpload)
@@ -60,22 +60,22 @@ public class UICarsUnlocked : MonoBehaviour
             }
             else
             {
-                GameObject m_newLogoComponent = Instantiate(m_carLogo, m_carLogo.transform.parent, false) as GameObject;
-                m_newLogoComponent.transform.GetChild(0).GetComponent<Image>().sprite = car.m_brandLogo;
+                GameObject newLogo = Instantiate(m_carLogo, m_carLogo.transform.parent, false);
+                newLogo.transform.GetChild(0).GetComponent<Image>().sprite = car.m_brandLogo;
                 if (Bootstrap.Instance.PlayfabManager.HasFoundCar(car.name))
                 {
-                    m_newLogoComponent.GetComponent<Image>().material = m_unlockedMaterial;
-                    m_newLogoComponent.transform.GetChild(0).GetComponent<Image>().color = Color.white;
+                    newLogo.GetComponent<Image>().material = m_unlockedMaterial;
+                    newLogo.transform.GetChild(0).GetComponent<Image>().color = Color.white;
                     foundcars++;
                 }
                 else
                 {
                     //Set Material to greyscale
-                    m_newLogoComponent.GetComponent<Image>().material = m_lockedMaterial;
+                    newLogo.GetComponent<Image>().material = m_lockedMaterial;
                 }
 
-                m_newLogoComponent.SetActive(true);
-                m_cars.Add(m_newLogoComponent);
+                newLogo.SetActive(true);
+                m_cars.Add(newLogo);
             }
         }
 

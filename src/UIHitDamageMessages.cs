@@ -100,7 +100,7 @@ public class UIHitDamageMessages : MonoBehaviour {
 	}
 
 	public void CreateMessage(int damage, WeaponInstance.HitType hitType) {
-		UIHitNumber instance = (UIHitNumber)Instantiate(m_template, transform, true);
+		UIHitNumber instance = Instantiate(m_template, transform, true);
 		instance.m_damage.text = damage.ToString();
 
 		if (hitType == WeaponInstance.HitType.Miss) {
@@ -113,7 +113,7 @@ public class UIHitDamageMessages : MonoBehaviour {
 	}
 
 	public void CreateMessage(int damage, WeaponInstance.HitType hitType, Transform target, Vector3 targetPosition, bool isWeaponHit) {
-		UIHitNumber instance = (UIHitNumber)Instantiate(m_template, transform, true);
+		UIHitNumber instance = Instantiate(m_template, transform, true);
 		if (!m_isKilledMessage) {
 			instance.m_damage.text = damage.ToString();
 		} else {
@@ -127,7 +127,7 @@ public class UIHitDamageMessages : MonoBehaviour {
 		StartCoroutine(ShowDamage(instance, hitType, target, targetPosition, damage, isWeaponHit));
 	}
 
-	IEnumerator ShowDamage(UIHitNumber g, WeaponInstance.HitType hitType, Transform transformToTrack, Vector3 targetPosition, int damage, bool isWeaponHit) {
+	IEnumerator ShowDamage(UIHitNumber hitNumber, WeaponInstance.HitType hitType, Transform transformToTrack, Vector3 targetPosition, int damage, bool isWeaponHit) {
 		float messageTimer = 0;
 		// Each message gets a random lifetime from the range of its hit type, so numbers spawned
 		// together don't vanish together.
@@ -176,50 +176,50 @@ public class UIHitDamageMessages : MonoBehaviour {
 		//Setup the object to track
 		Vector3 position = transformToTrack != null ? transformToTrack.position : targetPosition;
 
-		g.gameObject.SetActive(true);
+		hitNumber.gameObject.SetActive(true);
 		// Viewport coordinates run from 0 to 1, so scaling by the canvas size gives canvas units;
 		// for example x 0.5 on an 800-wide canvas is 400.
-		g.m_desiredPos = new Vector3(Camera.main.WorldToViewportPoint(position).x * m_canvas.rect.width, Camera.main.WorldToViewportPoint(position).y * m_canvas.rect.height);
-		g.m_offset.x += UnityEngine.Random.Range(-m_startPositionJitter, m_startPositionJitter);
-		g.m_offset.y += UnityEngine.Random.Range(-m_startPositionJitter, m_startPositionJitter);
+		hitNumber.m_desiredPos = new Vector3(Camera.main.WorldToViewportPoint(position).x * m_canvas.rect.width, Camera.main.WorldToViewportPoint(position).y * m_canvas.rect.height);
+		hitNumber.m_offset.x += UnityEngine.Random.Range(-m_startPositionJitter, m_startPositionJitter);
+		hitNumber.m_offset.y += UnityEngine.Random.Range(-m_startPositionJitter, m_startPositionJitter);
 
 		if (transformToTrack == Car.LocalPlayerCar.transform) {
-			g.m_offset.y += 80; //above head a bit
+			hitNumber.m_offset.y += 80; //above head a bit
 		}
 
 		//Add to our shared spread list
-		m_hitPositions.Add(g);
-		g.m_transformPos = transformToTrack;
+		m_hitPositions.Add(hitNumber);
+		hitNumber.m_transformPos = transformToTrack;
 		// The number must be in m_hitPositions before the loop, so numbers spawned at the same
 		// moment already push each other apart.
-		g.m_finalPosition = g.MyDesiredClampedPosition();
+		hitNumber.m_finalPosition = hitNumber.MyDesiredClampedPosition();
 
 		Vector2 spreadVel = Vector2.zero;
 		//Animate
 		while (messageTimer < messageTime) {
 			float t = messageTimer / messageTime;
-			g.gameObject.transform.localScale = Vector3.one * scaleCurve.Evaluate(t) * scale * m_damageToScaleCurve.Evaluate(damage);
+			hitNumber.gameObject.transform.localScale = Vector3.one * scaleCurve.Evaluate(t) * scale * m_damageToScaleCurve.Evaluate(damage);
 			col.a = alphaCurve.Evaluate(t);
-			g.m_damage.color = col;
-			g.m_movePos = movement * moveCurve.Evaluate(t);
+			hitNumber.m_damage.color = col;
+			hitNumber.m_movePos = movement * moveCurve.Evaluate(t);
 
 			//Spread
-			UIHitNumber closestHit = g;
+			UIHitNumber closestHit = hitNumber;
 			// Starting at m_minDistForSpread means only neighbours closer than that count, and the
 			// closest one wins.
 			float closestDist = m_minDistForSpread;
 			bool isTooClose = false;
 			for (int i = 0; i < m_hitPositions.Count; i++) {
 				//If it's really close to another, bounce away
-				if (Vector2.Distance(m_hitPositions[i].MyDesiredClampedPosition(), g.MyDesiredClampedPosition()) < closestDist && m_hitPositions[i] != g) {
-					closestDist = Vector2.Distance(m_hitPositions[i].MyDesiredClampedPosition(), g.MyDesiredClampedPosition());
+				if (Vector2.Distance(m_hitPositions[i].MyDesiredClampedPosition(), hitNumber.MyDesiredClampedPosition()) < closestDist && m_hitPositions[i] != hitNumber) {
+					closestDist = Vector2.Distance(m_hitPositions[i].MyDesiredClampedPosition(), hitNumber.MyDesiredClampedPosition());
 					closestHit = m_hitPositions[i];
 					isTooClose = true;
 				}
 			}
 
 			if (isTooClose) {
-				Vector2 diff = g.MyDesiredClampedPosition() - closestHit.MyDesiredClampedPosition();
+				Vector2 diff = hitNumber.MyDesiredClampedPosition() - closestHit.MyDesiredClampedPosition();
 				// The push grows as the two close in; with min distance 100, a gap of 30 gives a
 				// factor of 110 - 30 = 80, and it reaches zero at 110% of the min distance.
 				spreadVel.x += diff.normalized.x * m_moveAwayFactor * (m_minDistForSpread * 1.1f - diff.magnitude);
@@ -230,17 +230,17 @@ public class UIHitDamageMessages : MonoBehaviour {
 				spreadVel *= m_moveAwayFriction;
 			}
 
-			g.m_offset += spreadVel;
+			hitNumber.m_offset += spreadVel;
 
 			//Clamp out of UI Elements
-			m_uiElementsToAvoid.CheckForOverlap(g);
+			m_uiElementsToAvoid.CheckForOverlap(hitNumber);
 
 			messageTimer += Time.deltaTime;
 			yield return null;
 		}
 
 		//Remove
-		m_hitPositions.Remove(g);
-		Destroy(g.gameObject);
+		m_hitPositions.Remove(hitNumber);
+		Destroy(hitNumber.gameObject);
 	}
 }

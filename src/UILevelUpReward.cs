@@ -32,7 +32,7 @@ public class UILevelUpReward : MonoBehaviour {
 		// The template is hidden so that only its clones show; each call adds one more entry
 		// beside it.
 		m_rewardTemplate.gameObject.SetActive(false);
-		UILevelUpRewardInfo newReward = Instantiate(m_rewardTemplate, m_rewardTemplate.transform.parent) as UILevelUpRewardInfo;
+		UILevelUpRewardInfo newReward = Instantiate(m_rewardTemplate, m_rewardTemplate.transform.parent);
 		newReward.gameObject.SetActive (true);
 
 		string loc = I2.Loc.ScriptLocalization.Get (description);
@@ -51,7 +51,7 @@ public class UILevelUpReward : MonoBehaviour {
 	public void SetUpCurrencyReward(string currencyID, int amount) {
 		m_rewardTemplate.gameObject.SetActive(false);
 
-		UILevelUpRewardInfo newReward = Instantiate(m_rewardTemplate, m_rewardTemplate.transform.parent) as UILevelUpRewardInfo;
+		UILevelUpRewardInfo newReward = Instantiate(m_rewardTemplate, m_rewardTemplate.transform.parent);
 		newReward.gameObject.SetActive (true);
 
 		string desc;
@@ -77,7 +77,7 @@ public class UILevelUpReward : MonoBehaviour {
 
 	public void ShowStamp(int currencyID, int amount) {
 		// The stamp is created under the location's parent and then moved to its world position.
-		UIRewardStamp newStamp = Instantiate(m_rewardStamp, m_rewardStampLocation.parent, false) as UIRewardStamp;
+		UIRewardStamp newStamp = Instantiate(m_rewardStamp, m_rewardStampLocation.parent, false);
 		newStamp.transform.position = m_rewardStampLocation.position;
 		newStamp.gameObject.SetActive (true);
 		newStamp.ShowStamp (currencyID, amount);
@@ -85,7 +85,7 @@ public class UILevelUpReward : MonoBehaviour {
 
 	public void AddPrize(string description) {
 		m_nextPrizeTemplate.SetActive (false);
-		GameObject newPrize = Instantiate (m_nextPrizeTemplate, m_nextPrizeTemplate.transform.parent, false) as GameObject;
+		GameObject newPrize = Instantiate (m_nextPrizeTemplate, m_nextPrizeTemplate.transform.parent, false);
 
 		string loc = I2.Loc.ScriptLocalization.Get (description);
 		if (loc == string.Empty) {
@@ -113,7 +113,7 @@ public class UILevelUpReward : MonoBehaviour {
 			desc = I2.Loc.ScriptLocalization.Get (m_gemReward);
 		}
 
-		GameObject newPrize = Instantiate (m_nextPrizeTemplate, m_nextPrizeTemplate.transform.parent, false) as GameObject;
+		GameObject newPrize = Instantiate (m_nextPrizeTemplate, m_nextPrizeTemplate.transform.parent, false);
 
 		newPrize.GetComponentInChildren<Text> (true).text = string.Format(desc, amount.ToString());
 

@@ -160,8 +160,8 @@ public class UILevelUpSequence : MonoBehaviour {
 
 		m_shakeableCamera.ApplyForceEffect (m_stampEffect, 1f);
 		m_crusherHitAudioLink.Play (m_stamperMesh);
-		GameObject pfx = Instantiate (m_hitEffect, m_medalPosition.parent, false) as GameObject;
-		pfx.transform.position = m_medalPosition.position;
+		GameObject hitEffect = Instantiate (m_hitEffect, m_medalPosition.parent, false);
+		hitEffect.transform.position = m_medalPosition.position;
 		foreach (Text t in m_levelTextForMedal) {
 			// Shows the new level as the previous level plus two, since the display is one-based.
 			t.text = (Bootstrap.Instance.PlayfabManager.XPPreviousLevel + 1 + 1).ToString ();
@@ -176,8 +176,8 @@ public class UILevelUpSequence : MonoBehaviour {
 
 		yield return new WaitForSeconds (m_stampStayTime);
 
-		GameObject pfx2 = Instantiate (m_glowEffect, m_medalPosition.parent, false) as GameObject;
-		pfx2.transform.position = m_medalPosition.position;
+		GameObject glowEffect = Instantiate (m_glowEffect, m_medalPosition.parent, false);
+		glowEffect.transform.position = m_medalPosition.position;
 		m_crusherMoveAudioLink.Play (m_stamperMesh);
 
 		timer = 0f;
@@ -233,21 +233,21 @@ public class UILevelUpSequence : MonoBehaviour {
 	private IEnumerator AnimateRewardSequence() {
 		// Input is blocked again while the reward screen builds and animates.
 		m_bigBlocker.SetActive (true);
-		List<LevelRewardProperties> m_rewards = new List<LevelRewardProperties> ();
+		List<LevelRewardProperties> rewards = new List<LevelRewardProperties> ();
 
 		foreach (LevelRewardProperties lrp in m_rewardList.m_majorUnlocks) {
 			// Collects the unlocks for the level just reached.
 			if (lrp.m_unlocksAtLevel == Bootstrap.Instance.PlayfabManager.XPLevel) {
-				m_rewards.Add (lrp);
+				rewards.Add (lrp);
 			}
 		}
 
-		UILevelUpReward levelUpReward = Instantiate (m_rewardTemplateScreen, m_rewardTemplateScreen.transform.parent, false) as UILevelUpReward;
+		UILevelUpReward levelUpReward = Instantiate (m_rewardTemplateScreen, m_rewardTemplateScreen.transform.parent, false);
 
 		levelUpReward.m_nextLevelLoc.text = string.Format(I2.Loc.ScriptLocalization.Get("New Next Time"), 
 			(Bootstrap.Instance.PlayfabManager.XPPreviousLevel + 3).ToString());
 
-		foreach (LevelRewardProperties lrp in m_rewards) {
+		foreach (LevelRewardProperties lrp in rewards) {
 			levelUpReward.SetUpReward (lrp.m_description, lrp.m_mesh);
 		}
 
@@ -270,15 +270,15 @@ public class UILevelUpSequence : MonoBehaviour {
 		levelUpReward.SetUpCurrencyReward (currencyType, amount);
 
 		//Do the next time stuff
-		m_rewards.Clear ();
+		rewards.Clear ();
 
 		foreach (LevelRewardProperties lrp in m_rewardList.m_majorUnlocks) {
 			if (lrp.m_unlocksAtLevel == Bootstrap.Instance.PlayfabManager.XPLevel + 1) {
-				m_rewards.Add (lrp);
+				rewards.Add (lrp);
 			}
 		}
 
-		foreach (LevelRewardProperties lrp in m_rewards) {
+		foreach (LevelRewardProperties lrp in rewards) {
 			levelUpReward.AddPrize (lrp.m_preUnlockedDesc);
 		}
 
@@ -311,8 +311,8 @@ public class UILevelUpSequence : MonoBehaviour {
 		yield return new WaitForSeconds (0.75f);
 
 		//confetti time
-		GameObject pfx3 = Instantiate (m_confettiEffect, m_confettiPosition.parent, false) as GameObject;
-		pfx3.transform.position = m_confettiPosition.position;
+		GameObject confettiEffect = Instantiate (m_confettiEffect, m_confettiPosition.parent, false);
+		confettiEffect.transform.position = m_confettiPosition.position;
 		m_confettiAudioLink.Play ();
 
 		// Cleared only at the end, so disabling mid-sequence leaves the level-up still pending.

@@ -23,21 +23,21 @@ public class UIRandomise3DObjects : MonoBehaviour {
     private void OnEnable()
     {
         m_objects.Clear();
-        foreach (Transform objectHolder in m_objectsHolder)
+        foreach (Transform template in m_objectsHolder)
         {
-            objectHolder.gameObject.SetActive(false);
-            m_objects.Add(objectHolder.gameObject);
+            template.gameObject.SetActive(false);
+            m_objects.Add(template.gameObject);
         }
 
         m_transforms.Clear();
-        foreach (Transform _transform in m_transformsHolder)
+        foreach (Transform slot in m_transformsHolder)
         {
-            m_transforms.Add(_transform);
+            m_transforms.Add(slot);
         }
 
-        foreach (Transform transform in m_transforms)
+        foreach (Transform slot in m_transforms)
         {
-            StartCoroutine(CycleObjects(transform));
+            StartCoroutine(CycleObjects(slot));
         }
     }
 
@@ -45,16 +45,16 @@ public class UIRandomise3DObjects : MonoBehaviour {
     /// Clears the slot, spawns a random template, grows it from half to full scale, waits a random
     /// time, shrinks it back, then starts again.
     /// </summary>
-    private IEnumerator CycleObjects(Transform t)
+    private IEnumerator CycleObjects(Transform slot)
     {
-        foreach (Transform subObjects in t)
+        foreach (Transform child in slot)
         {
-            Destroy(subObjects.gameObject);
+            Destroy(child.gameObject);
         }
 
         // Needs at least one template; with an empty list Random.Range returns 0 and the index
         // fails.
-        GameObject newGO = Instantiate(m_objects[Random.Range(0, m_objects.Count)], t, false) as GameObject;
+        GameObject newGO = Instantiate(m_objects[Random.Range(0, m_objects.Count)], slot, false);
         newGO.SetActive(true);
         newGO.transform.localPosition = Vector3.zero;
         newGO.transform.localRotation = Quaternion.identity;
@@ -84,6 +84,6 @@ public class UIRandomise3DObjects : MonoBehaviour {
 
         // A fresh coroutine is started each pass; the cycles stop only when this component is
         // disabled or destroyed.
-        StartCoroutine(CycleObjects(t));
+        StartCoroutine(CycleObjects(slot));
     }
 }

@@ -70,23 +70,23 @@ public class UISelectClubBonus : MonoBehaviour
 		m_button.SetActive(false);
 	}
 
-	public void SelectClub(int i)
+	public void SelectClub(int teamIndex)
 	{
-		teamSelected = i;
-		m_buttonFront.color = m_clubs[i].m_teamProps.m_largeButtonColor;
+		teamSelected = teamIndex;
+		m_buttonFront.color = m_clubs[teamIndex].m_teamProps.m_largeButtonColor;
 
-		string teamString = ScriptLocalization.Get(m_clubs[i].m_teamProps.m_teamName);
+		string teamString = ScriptLocalization.Get(m_clubs[teamIndex].m_teamProps.m_teamName);
 		string joinString = ScriptLocalization.Get("Join Club");
 
 		m_buttonText.text = string.Format(joinString, teamString);
 
-		m_button3D.ResetColour(m_clubs[i].m_teamProps.m_largeButtonColor);
+		m_button3D.ResetColour(m_clubs[teamIndex].m_teamProps.m_largeButtonColor);
 		// Turning the button off and on again re-runs its enable handlers on every selection.
 		m_button.SetActive(false);
 		m_button.SetActive(true);
 
-		print("team selected: " + i.ToString() + "  bonus team:   >>" + transform.GetInstanceID().ToString());
-		if(i == Game.Instance.m_bonusTeam)
+		print("team selected: " + teamIndex.ToString() + "  bonus team:   >>" + transform.GetInstanceID().ToString());
+		if(teamIndex == Game.Instance.m_bonusTeam)
 		{
 			m_bonus.SetActive(true);
 		}
@@ -158,7 +158,7 @@ public class UISelectClubBonus : MonoBehaviour
 
 		if(tokensToGive > 0)
 		{ 
-			UIBonusTab bt = Instantiate(m_bonusTab, m_bonusTab.transform.parent, false) as UIBonusTab;
+			UIBonusTab bt = Instantiate(m_bonusTab, m_bonusTab.transform.parent, false);
 			print("BONUS TAB: " + bt);
 			bt.m_text.text = string.Format(ScriptLocalization.Get("Tokens Formatted"), tokensToGive);
 			m_tabList.Add(bt);
@@ -167,7 +167,7 @@ public class UISelectClubBonus : MonoBehaviour
 		if(weaponTogive > 0)
 		{
 			string weaponToString = ScriptLocalization.Get(Game.Instance.GetWeapon(weaponTogive).m_bottomGetString);
-			UIBonusTab bt = Instantiate(m_bonusTab, m_bonusTab.transform.parent, false) as UIBonusTab;
+			UIBonusTab bt = Instantiate(m_bonusTab, m_bonusTab.transform.parent, false);
 			bt.m_text.text = weaponToString;
 			m_tabList.Add(bt);
 			bt.gameObject.SetActive(true);
@@ -175,7 +175,7 @@ public class UISelectClubBonus : MonoBehaviour
 		if(upgradeToGive > 0)
 		{
 			string upgradeToString = ScriptLocalization.Get(Game.Instance.GetUpgrade(upgradeToGive).m_nameString);
-			UIBonusTab bt = Instantiate(m_bonusTab, m_bonusTab.transform.parent, false) as UIBonusTab;
+			UIBonusTab bt = Instantiate(m_bonusTab, m_bonusTab.transform.parent, false);
 			bt.m_text.text = upgradeToString;
 			m_tabList.Add(bt);
 			bt.gameObject.SetActive(true);

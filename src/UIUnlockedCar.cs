@@ -16,22 +16,22 @@ public class UIUnlockedCar : MonoBehaviour
 
     private void DisplayCarStats(CarInstanceDefinition car)
     {
-        m_headingText.text = SetString(car.m_carMakeAndModel.m_localisationName);
+        m_headingText.text = GetLocalisedString(car.m_carMakeAndModel.m_localisationName);
     }
 
     /// <summary>
     /// Falls back to the raw key with a warning when the localisation lookup returns empty, so the
     /// text is never blank.
     /// </summary>
-    private string SetString(string s)
+    private string GetLocalisedString(string s)
     {
-        string name = ScriptLocalization.Get(s);
-        if (name == string.Empty)
+        string localised = ScriptLocalization.Get(s);
+        if (localised == string.Empty)
         {
             Debug.LogWarning("Missing Loc: " + s);
 
             return s;
         }
-        return name;
+        return localised;
     }
 }

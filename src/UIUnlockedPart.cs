@@ -113,15 +113,15 @@ public class UIUnlockedPart : MonoBehaviour
     /// <summary>
     /// Falls back to the raw key with a warning when the localisation lookup returns empty.
     /// </summary>
-    private string SetString(string s)
+    private string GetLocalisedString(string s)
     {
-        string name = ScriptLocalization.Get(s);
-        if (name == string.Empty)
+        string localised = ScriptLocalization.Get(s);
+        if (localised == string.Empty)
         {
             Debug.LogWarning("Missing Loc: " + s);
 
             return s;
         }
-        return name;
+        return localised;
     }
 }

@@ -43,7 +43,7 @@ public class WeaponRocket : MonoBehaviour
 	public void Reset()
 	{
 		m_reachedDestination = false;
-		m_intermediatePosition = false;
+		m_hasIntermediatePosition = false;
 		m_timeLive = 0.0f;
 		m_delay = 0.0f;
 		if (m_rocketMesh != null)
@@ -66,29 +66,29 @@ public class WeaponRocket : MonoBehaviour
 		// Only hits steer round walls; a miss flies straight so it can strike the wall or ground.
 		if (m_hitType != WeaponInstance.HitType.Miss && m_target != null)
 		{
-			RaycastHit h;
-			Ray r = new Ray(m_source.BodyMeshColliderHome.transform.position, (m_target.transform.position - transform.position).normalized);
+			RaycastHit hit;
+			Ray ray = new Ray(m_source.BodyMeshColliderHome.transform.position, (m_target.transform.position - transform.position).normalized);
 			// If the direct line to the target is blocked, try angles 10, 20 up to 50 degrees
 			// either side and use the first clear one as a waypoint.
-			if (Physics.Raycast(r, out h, Vector3.Distance(m_target.transform.position, transform.position), 2048))
+			if (Physics.Raycast(ray, out hit, Vector3.Distance(m_target.transform.position, transform.position), 1 << Layers.Walls))
 			{
-				for (int t = 0; t < 5; t++)
+				for (int step = 0; step < 5; step++)
 				{
-					r.direction = Quaternion.AngleAxis((t + 1) * 10.0f, Vector3.up) * (m_target.BodyMeshColliderHome.position - r.origin).normalized;
-					if (!Physics.Raycast(r, out h, Vector3.Distance(m_target.transform.position, transform.position), 2048))
+					ray.direction = Quaternion.AngleAxis((step + 1) * 10.0f, Vector3.up) * (m_target.BodyMeshColliderHome.position - ray.origin).normalized;
+					if (!Physics.Raycast(ray, out hit, Vector3.Distance(m_target.transform.position, transform.position), 1 << Layers.Walls))
 					{
 						// Waypoint is half the source to target distance along the clear
 						// direction, kept at the ray origin height, e.g. 20 units apart gives a
 						// point 10 units out.
-						Vector3 center = r.origin + (Vector3.Distance(m_target.transform.position, transform.position) * 0.5f) * r.direction;
-						SetIntermediatePosition(new Vector3(center.x, r.origin.y, center.z));
+						Vector3 center = ray.origin + (Vector3.Distance(m_target.transform.position, transform.position) * 0.5f) * ray.direction;
+						SetIntermediatePosition(new Vector3(center.x, ray.origin.y, center.z));
 						break;
 					}
-					r.direction = Quaternion.AngleAxis((t + 1) * -10.0f, Vector3.up) * (m_target.BodyMeshColliderHome.position - r.origin).normalized;
-					if (!Physics.Raycast(r, out h, Vector3.Distance(m_target.transform.position, transform.position), 2048))
+					ray.direction = Quaternion.AngleAxis((step + 1) * -10.0f, Vector3.up) * (m_target.BodyMeshColliderHome.position - ray.origin).normalized;
+					if (!Physics.Raycast(ray, out hit, Vector3.Distance(m_target.transform.position, transform.position), 1 << Layers.Walls))
 					{
-						Vector3 center = r.origin + (Vector3.Distance(m_target.transform.position, transform.position) * 0.5f) * r.direction;
-						SetIntermediatePosition(new Vector3(center.x, r.origin.y, center.z));
+						Vector3 center = ray.origin + (Vector3.Distance(m_target.transform.position, transform.position) * 0.5f) * ray.direction;
+						SetIntermediatePosition(new Vector3(center.x, ray.origin.y, center.z));
 						break;
 					}
 				}
@@ -105,7 +105,7 @@ public class WeaponRocket : MonoBehaviour
 	{
 		// The current offset is kept as the final destination and restored once the waypoint is
 		// reached.
-		m_intermediatePosition = true;
+		m_hasIntermediatePosition = true;
 		m_finalDestination = m_offset;
 		m_offset = position;
 	}
@@ -239,7 +239,7 @@ public class WeaponRocket : MonoBehaviour
 
 		//if target is gone, head to hit location
 		Vector3 dest = Vector3.zero;
-		if (m_intermediatePosition)
+		if (m_hasIntermediatePosition)
 		{
 			dest = m_offset;
 		}
@@ -285,9 +285,9 @@ public class WeaponRocket : MonoBehaviour
 		if (Vector3.Distance(transform.position, dest) < 0.01f)
 		{
 			// Reaching a waypoint switches to the real destination instead of ending the flight.
-			if (m_intermediatePosition)
+			if (m_hasIntermediatePosition)
 			{
-				m_intermediatePosition = false;
+				m_hasIntermediatePosition = false;
 				m_offset = m_finalDestination;
 			}
 			else
@@ -355,7 +355,7 @@ public class WeaponRocket : MonoBehaviour
 	private bool m_reachedDestination;
 	private float m_timeLive;
 	private float m_delay;
-	private bool m_intermediatePosition;
+	private bool m_hasIntermediatePosition;
 	private Vector3 m_finalDestination;
 
 	private Car m_target;
