@@ -254,11 +254,11 @@ public class InventoryManager : MonoBehaviour
     /// <summary>
     /// An unknown ID leaves the selection unchanged.
     /// </summary>
-    public void SelectCar(string car)
+    public void SelectCar(string carID)
     {
         for (int i = 0; i < m_cars.Count; ++i)
         {
-            if (m_cars[i].m_playfabID == car)
+            if (m_cars[i].m_playfabID == carID)
             {
                 m_selectedCar = i;
                 break;
@@ -326,11 +326,11 @@ public class InventoryManager : MonoBehaviour
     /// Removes only the first match. m_selectedCar is not adjusted, so it may point past the end or
     /// at a different car.
     /// </summary>
-    public void RemoveCar(string car)
+    public void RemoveCar(string carID)
     {
         for (var i = 0; i < m_cars.Count; ++i)
         {
-            if (m_cars[i].m_playfabID == car)
+            if (m_cars[i].m_playfabID == carID)
             {
                 m_cars.RemoveAt(i);
                 return;
@@ -360,9 +360,9 @@ public class InventoryManager : MonoBehaviour
         get { return m_cars; }
     }
 
-    public List<EquipItemProperties> GetItemList(ItemGroup ItemGroup)
+    public List<EquipItemProperties> GetItemList(ItemGroup itemGroup)
     {
-        switch (ItemGroup)
+        switch (itemGroup)
         {
             case (ItemGroup.Wheels):
                 {
@@ -425,9 +425,9 @@ public class InventoryManager : MonoBehaviour
     /// Ordering is owned items first (false sorts before true), then rarest first. Aerials and
     /// decals first put non-unlockable items ahead of unlockable ones.
     /// </summary>
-    public List<EquipItemProperties> GetItemListSorted(ItemGroup ItemGroup)
+    public List<EquipItemProperties> GetItemListSorted(ItemGroup itemGroup)
     {
-        switch (ItemGroup)
+        switch (itemGroup)
         {
             case (ItemGroup.Wheels):
                 return m_wheelItems.OrderBy(x => !HasItem(x)).ThenByDescending(x => x.m_rarity).ToList();
@@ -443,24 +443,24 @@ public class InventoryManager : MonoBehaviour
 
     /// <summary>
     /// Cycles the selected car to the model after its current one, wrapping to index 0. A model not
-    /// found in the list also restarts from index 0, because car stays 0 before the increment.
+    /// found in the list also restarts from index 0, because modelIndex stays 0 before the increment.
     /// Paint is 0 to 34 and team 0 to 2, both upper bounds exclusive.
     /// </summary>
     public void RollRandomCar()
     {
-        var car = 0;
+        var modelIndex = 0;
         for (var i = 0; i < Bootstrap.Instance.m_carMakeModelList.m_carDefinitionList.Count; i++)
         {
             if (m_cars[m_selectedCar].m_carMakeAndModel == Bootstrap.Instance.m_carMakeModelList.m_carDefinitionList[i])
             {
-                car = i;
+                modelIndex = i;
                 break;
             }
         }
 
-        car = (car + 1) % Bootstrap.Instance.m_carMakeModelList.m_carDefinitionList.Count;
+        modelIndex = (modelIndex + 1) % Bootstrap.Instance.m_carMakeModelList.m_carDefinitionList.Count;
 
-        m_cars[m_selectedCar] = new CarInstanceDefinition(Bootstrap.Instance.m_carMakeModelList.m_carDefinitionList[car]);
+        m_cars[m_selectedCar] = new CarInstanceDefinition(Bootstrap.Instance.m_carMakeModelList.m_carDefinitionList[modelIndex]);
         var paint = UnityEngine.Random.Range(0, 35);
         CurrentCar.m_color = paint;
         CurrentCar.m_team = UnityEngine.Random.Range(0, 3);
@@ -1081,7 +1081,7 @@ public class InventoryManager : MonoBehaviour
 
     /// <summary>
     /// Picks a random unlockable wheel, aerial or decal. Horns are never picked. An empty pool
-    /// throws on a[0].
+    /// throws on pool[0].
     /// </summary>
     public EquipItemProperties Random()
     {
@@ -1102,9 +1102,9 @@ public class InventoryManager : MonoBehaviour
                 list.Add(item);
         }
 
-        var a = list.ToArray();
-        new System.Random().Shuffle(a);
-        return a[0];
+        var pool = list.ToArray();
+        new System.Random().Shuffle(pool);
+        return pool[0];
     }
 
     public bool IsNew(EquipItemProperties item)

@@ -153,9 +153,7 @@ public class PlayfabManager : MonoBehaviour
         PlayFabSettings.TitleId = m_titleID;
         if (!PlayerPrefs.HasKey("ID"))
         {
-            Guid gg = Guid.NewGuid();
-
-            PlayerPrefs.SetString("ID", gg.ToString());
+            PlayerPrefs.SetString("ID", Guid.NewGuid().ToString());
         }
         TryLogin();
 	}
@@ -475,17 +473,17 @@ public class PlayfabManager : MonoBehaviour
         {
             JsonObject jsonResult = (JsonObject)result.FunctionResult;
 			object success = null;
-            object nextLevel = null;
+            object xpLevel = null;
             object currentXP = null;
 			jsonResult.TryGetValue("success", out success);
 			if ((bool)success)
 			{
-                jsonResult.TryGetValue("XPLevel", out nextLevel);
+                jsonResult.TryGetValue("XPLevel", out xpLevel);
                 jsonResult.TryGetValue("XPCurrent", out currentXP);
-                UIXPField.m_overrideLevel = (int)(ulong)nextLevel;
+                UIXPField.m_overrideLevel = (int)(ulong)xpLevel;
                 UIXPField.m_overrideProgress = XPProgressFor(UIXPField.m_overrideLevel, (int)(ulong)currentXP);
 
-                Debug.Log("XP for ID: " + nextLevel.ToString() + ", XPP for ID: " + currentXP.ToString());
+                Debug.Log("XP for ID: " + xpLevel.ToString() + ", XPP for ID: " + currentXP.ToString());
             }
 
             ((Action<bool, bool>)result.CustomData)(true, false);
@@ -594,26 +592,26 @@ public class PlayfabManager : MonoBehaviour
                 foreach (var item in jsonData)
                 {
                     var infoObject = item as JsonObject;
-                    var pi = new PurchaseInfoMainMenu();
+                    var purchaseInfo = new PurchaseInfoMainMenu();
                     if (infoObject.ContainsKey("Cost"))
                     {
-                        pi.m_cost = (int)(ulong)infoObject["Cost"];
+                        purchaseInfo.m_cost = (int)(ulong)infoObject["Cost"];
                     }
                     if (infoObject.ContainsKey("Placement"))
                     {
-                        pi.m_placement = infoObject["Placement"] as string;
+                        purchaseInfo.m_placement = infoObject["Placement"] as string;
                     }
 
                     switch (infoObject["Type"] as string)
                     {
                         case "Tokens":
-                            m_purchaseInfoMainMenu.Add(HeadStartRewards.Tokens, pi);
+                            m_purchaseInfoMainMenu.Add(HeadStartRewards.Tokens, purchaseInfo);
                             break;
                         case "Weapon":
-                            m_purchaseInfoMainMenu.Add(HeadStartRewards.Weapon, pi);
+                            m_purchaseInfoMainMenu.Add(HeadStartRewards.Weapon, purchaseInfo);
                             break;
                         case "Shield":
-                            m_purchaseInfoMainMenu.Add(HeadStartRewards.Shield, pi);
+                            m_purchaseInfoMainMenu.Add(HeadStartRewards.Shield, purchaseInfo);
                             break;
                         default:
                             break;
@@ -636,10 +634,10 @@ public class PlayfabManager : MonoBehaviour
         m_titleDataReceived = true;
         CheckGotAllData();
 
-        if (TitleDataReceivedCallack != null)
-            TitleDataReceivedCallack();
+        if (TitleDataReceivedCallback != null)
+            TitleDataReceivedCallback();
     }
-    public Action TitleDataReceivedCallack;
+    public Action TitleDataReceivedCallback;
 
     private void OnTitleDataError(PlayFabError error)
 	{
@@ -884,21 +882,21 @@ public class PlayfabManager : MonoBehaviour
     {
         m_carCategoriesPurchased.Clear();
         m_carHistory.Clear();
-        JSONObject list = new JSONObject(data);
-        for (int i = 0; i < list["C"].list.Count; ++i)
+        JSONObject history = new JSONObject(data);
+        for (int i = 0; i < history["C"].list.Count; ++i)
         {
-            m_carHistory.AddRange(list["C"].list[i].keys);
+            m_carHistory.AddRange(history["C"].list[i].keys);
 
-            for (int j = 0; j < list["C"].list[i].keys.Count; ++j)
+            for (int j = 0; j < history["C"].list[i].keys.Count; ++j)
             {
-                CarMakeAndModel car = Bootstrap.Instance.InventoryManager.m_carMakeModelList.Find(list["C"].list[i].keys[j]);
+                CarMakeAndModel car = Bootstrap.Instance.InventoryManager.m_carMakeModelList.Find(history["C"].list[i].keys[j]);
                 if (car != null)
                 {
                     CarMakeAndModel.ShopCategory cat = car.m_shopCategory;
                     if (!m_carCategoriesPurchased.ContainsKey(cat))
                         m_carCategoriesPurchased.Add(cat, 0);
 
-                    m_carCategoriesPurchased[cat] += list["C"].list[i][list["C"].list[i].keys[j]].AsInt;
+                    m_carCategoriesPurchased[cat] += history["C"].list[i][history["C"].list[i].keys[j]].AsInt;
                 }
             }
         }
@@ -911,10 +909,10 @@ public class PlayfabManager : MonoBehaviour
 
 	public int BoughtFromCategory(CarMakeAndModel.ShopCategory category)
 	{
-		int val = 0;
-		if (!m_carCategoriesPurchased.TryGetValue(category, out val))
+		int boughtCount = 0;
+		if (!m_carCategoriesPurchased.TryGetValue(category, out boughtCount))
 			return 0;
-		return val;
+		return boughtCount;
 	}
 
 	public int BoughtFromCategory(UIGetPrice.ItemID itemID)
@@ -1104,10 +1102,10 @@ public class PlayfabManager : MonoBehaviour
             m_dailyGemsDateTime = int.Parse(gems[0]);
             if (m_dailyGemsDateTime == int.Parse(System.DateTime.UtcNow.Date.ToString("yyyyMMdd")))
             {
-                int val = int.Parse(gems[1]);
+                int collectedBits = int.Parse(gems[1]);
                 for (int i = 0; i < MaxDailyGems; ++i)
                 {
-                    if ((val & (1 << i)) != 0)
+                    if ((collectedBits & (1 << i)) != 0)
                         ++m_dailyGemsCollected;
                 }
             }
@@ -1303,13 +1301,13 @@ public class PlayfabManager : MonoBehaviour
 				}
             }, x => { }, err => { Debug.Log("Playfab --> Delete disconnect msg error: " + err.ErrorMessage); });
 
-            JSONObject list = new JSONObject(data["DC"].Value);
+            JSONObject disconnectData = new JSONObject(data["DC"].Value);
             
             if (m_currencyChangedDelegates.ContainsKey("CN") && m_currencyChangedDelegates["CN"] != null)
                 m_currencyChangedDelegates["CN"]();
 
-            int xp = list["XP"].AsInt;
-            int score = list["S"].AsInt;
+            int xp = disconnectData["XP"].AsInt;
+            int score = disconnectData["S"].AsInt;
             if (xp > 0 || score > 0)
             {
                 if (DisconnectDataReceivedCallback != null)
@@ -1378,13 +1376,13 @@ public class PlayfabManager : MonoBehaviour
     {
         get
         {
-            return m_xpPoints / (float)XPPointsForLevel(XPLevel);
+            return m_xpPoints / XPPointsForLevel(XPLevel);
         }
     }
 
-    public float XPProgressFor(int level, int val)
+    public float XPProgressFor(int level, int xpPoints)
     {
-        return val / (float)XPPointsForLevel(level);
+        return xpPoints / (float)XPPointsForLevel(level);
     }
 
     private float m_xpPoints;
@@ -1412,10 +1410,10 @@ public class PlayfabManager : MonoBehaviour
     {
     }
 
-    public void OnUsernameSet(UpdateUserTitleDisplayNameResult resultCallback)
+    public void OnUsernameSet(UpdateUserTitleDisplayNameResult result)
     {
-        m_nickname = resultCallback.DisplayName;
-        ((Action<string, bool>)resultCallback.CustomData)(resultCallback.DisplayName, true);
+        m_nickname = result.DisplayName;
+        ((Action<string, bool>)result.CustomData)(result.DisplayName, true);
     }
 
     public void OnUsernameFailed(PlayFabError error)
@@ -1639,20 +1637,20 @@ public class PlayfabManager : MonoBehaviour
 
 	public void ChangeTeam(int newTeam, Action<bool> callback)
 	{
-		ExecuteCloudScriptRequest forTest = new ExecuteCloudScriptRequest() { FunctionName = "changeTeam", FunctionParameter = new { NewTeam = newTeam} };
-		PlayFabClientAPI.ExecuteCloudScript(forTest, OnCloudSuccess, OnCloudError, callback);
+		ExecuteCloudScriptRequest request = new ExecuteCloudScriptRequest() { FunctionName = "changeTeam", FunctionParameter = new { NewTeam = newTeam} };
+		PlayFabClientAPI.ExecuteCloudScript(request, OnCloudSuccess, OnCloudError, callback);
 	}
 
     public void SelectCar(string newCar)
     {
-        ExecuteCloudScriptRequest forTest = new ExecuteCloudScriptRequest() { FunctionName = "selectCar", FunctionParameter = new { Car = newCar } };
-        PlayFabClientAPI.ExecuteCloudScript(forTest, OnCloudSuccess, OnCloudError);
+        ExecuteCloudScriptRequest request = new ExecuteCloudScriptRequest() { FunctionName = "selectCar", FunctionParameter = new { Car = newCar } };
+        PlayFabClientAPI.ExecuteCloudScript(request, OnCloudSuccess, OnCloudError);
     }
 
 	public void RevokeAllCars()
 	{
-		ExecuteCloudScriptRequest forTest = new ExecuteCloudScriptRequest() { FunctionName = "revokeAllItems" };
-		PlayFabClientAPI.ExecuteCloudScript(forTest, OnCloudSuccess, OnCloudError);
+		ExecuteCloudScriptRequest request = new ExecuteCloudScriptRequest() { FunctionName = "revokeAllItems" };
+		PlayFabClientAPI.ExecuteCloudScript(request, OnCloudSuccess, OnCloudError);
 	}
 
     public void PurchaseCarContainer(string name, Action<string[], bool> resultCallback)
@@ -1680,15 +1678,15 @@ public class PlayfabManager : MonoBehaviour
         {
             JsonObject jsonResult = (JsonObject)result.FunctionResult;
             object success = null;
-            object resultXP = null;
-            object resultXPP = null;
+            object xpLevel = null;
+            object xpCurrent = null;
             jsonResult.TryGetValue("success", out success);
             if ((bool)success)
             {
-                jsonResult.TryGetValue("XPLevel", out resultXP);
-                jsonResult.TryGetValue("XPCurrent", out resultXPP);
+                jsonResult.TryGetValue("XPLevel", out xpLevel);
+                jsonResult.TryGetValue("XPCurrent", out xpCurrent);
 
-                Debug.Log("New XP: " + resultXP.ToString() + ", XPP: " + resultXPP.ToString());
+                Debug.Log("New XP: " + xpLevel.ToString() + ", XPP: " + xpCurrent.ToString());
             }
 
             if(result.CustomData != null)
@@ -1864,8 +1862,8 @@ public class PlayfabManager : MonoBehaviour
                 Bootstrap.Instance.m_tutorialJoinTeam = -1;
                 Debug.Log(string.Format("Server is giving us {0}:{1}:{2}:{3}", (string)bodyResult, (string)componentResult, (string)customResult, (string)facadeResult, (string)perksResult));
                 string[] donation = new string[] { (string)itemResult, (string)bodyResult, (string)componentResult, (string)customResult, (string)facadeResult, string.Empty, (string)perksResult };
-                CarInstanceDefinition raw = Bootstrap.Instance.InventoryManager.AddInventoryCar(donation);
-                AddCarForCategory(raw);
+                CarInstanceDefinition newCar = Bootstrap.Instance.InventoryManager.AddInventoryCar(donation);
+                AddCarForCategory(newCar);
                 m_doneTutorial = true;
                 ((Action<string[], bool>)result.CustomData)(donation, (bool)success);
             }
@@ -1954,14 +1952,14 @@ public class PlayfabManager : MonoBehaviour
         }
     }
 
-    public void OnCombo(string str)
+    public void OnCombo(string comboData)
     {
         ExecuteCloudScriptRequest request = new ExecuteCloudScriptRequest()
         {
             FunctionName = "comboUpdate",
 			FunctionParameter = new
 			{
-				data = str,
+				data = comboData,
 			}
         };
         PlayFabClientAPI.ExecuteCloudScript(request, OnCloudSuccess, OnCloudError);

@@ -371,10 +371,10 @@ public class UICarBuyButton : MonoBehaviour
                 curr_progress = 0;
 
             //get the rarity of the previous category
-            string result = "<color='#" + m_prevTierColour + "'>" + I2.Loc.ScriptLocalization.Get(m_prevTierStringID) + "</color>";
+            string prevTierLabel = "<color='#" + m_prevTierColour + "'>" + I2.Loc.ScriptLocalization.Get(m_prevTierStringID) + "</color>";
 
             //set the text describing requirement
-            m_unlockText.text = string.Format(I2.Loc.ScriptLocalization.Get("Unlock Requirement"), Bootstrap.Instance.PlayfabManager.RequiredForCategory(m_itemID), result);
+            m_unlockText.text = string.Format(I2.Loc.ScriptLocalization.Get("Unlock Requirement"), Bootstrap.Instance.PlayfabManager.RequiredForCategory(m_itemID), prevTierLabel);
 
             for (int i = 0; i < m_rarityBackings.Length; i++)
             {
@@ -435,19 +435,19 @@ public class UICarBuyButton : MonoBehaviour
         float timer = 0;
 
         //get start and end as fractions of 1
-        float startFactor = start / (float)Bootstrap.Instance.PlayfabManager.RequiredForCategory(m_itemID);
+        float startFactor = start / Bootstrap.Instance.PlayfabManager.RequiredForCategory(m_itemID);
         // The requirement is used as a divisor; a value of zero would give infinite or NaN fill
         // factors.
-        float destFactor = end / (float)Bootstrap.Instance.PlayfabManager.RequiredForCategory(m_itemID);
+        float destFactor = end / Bootstrap.Instance.PlayfabManager.RequiredForCategory(m_itemID);
 
         //Show the pfx
         m_barFillPFX.gameObject.SetActive(true);
     
-        Color m_barColor;
+        Color barColor;
         // The parse result is ignored; if the tier colour string is invalid, the colour stays at
         // its default.
-        ColorUtility.TryParseHtmlString("#"+ m_prevTierColour, out m_barColor);
-        m_barFillPFX.GetComponent<ParticleSystem>().startColor = Color.Lerp(Color.black, m_barColor, 0.5f);
+        ColorUtility.TryParseHtmlString("#"+ m_prevTierColour, out barColor);
+        m_barFillPFX.GetComponent<ParticleSystem>().startColor = Color.Lerp(Color.black, barColor, 0.5f);
         m_barFillSFX.Play();
         //Update the progress in the save data
         m_previousUnlockProgress = Bootstrap.Instance.PlayfabManager.BoughtFromCategory(m_itemID);
@@ -471,11 +471,11 @@ public class UICarBuyButton : MonoBehaviour
             m_progressBar.fillAmount = Mathf.LerpUnclamped(startFactor, destFactor, m_progressBarAnimateCurve.Evaluate(timer / m_progressBarAnimateTime));
 
             //Fill position of particles
-            float m_fillXpos = (-0.5f + m_progressBar.fillAmount) * m_progressBar.rectTransform.rect.width;
+            float fillXpos = (-0.5f + m_progressBar.fillAmount) * m_progressBar.rectTransform.rect.width;
 
             // The fill fraction is shifted by -0.5 because the x position is measured from the
             // bar's centre, e.g. fill 0.75 on a 200 wide bar gives x = 50.
-            m_barFillPFX.localPosition = new Vector3(m_fillXpos, 0, -10);
+            m_barFillPFX.localPosition = new Vector3(fillXpos, 0, -10);
 
             timer+= Time.deltaTime;
             yield return null;
@@ -519,12 +519,12 @@ public class UICarBuyButton : MonoBehaviour
         m_removingPadlock = true;
 
         //glow
-        GameObject pfx1 = Instantiate(m_padlockPreGlow, m_padlockEffectsNode.position, Quaternion.identity, m_padlockEffectsNode) as GameObject;
+        GameObject preGlowPfx = Instantiate(m_padlockPreGlow, m_padlockEffectsNode.position, Quaternion.identity, m_padlockEffectsNode);
         // Glow lasts 1.5 seconds before the explosion.
         m_explodePreGlowSFX.Play();
         yield return new WaitForSeconds(1.5f);
         //destroy it and show from centre to fade
-        GameObject pfx2 = Instantiate(m_padlockExplode, m_padlockEffectsNode.position, Quaternion.identity, m_padlockEffectsNode) as GameObject;
+        GameObject explodePfx = Instantiate(m_padlockExplode, m_padlockEffectsNode.position, Quaternion.identity, m_padlockEffectsNode);
         m_padlockExplodeSFX.Play();
 
         m_cam.ApplyForceEffect(m_cameraShake, 1);
@@ -551,8 +551,8 @@ public class UICarBuyButton : MonoBehaviour
         // The effect objects stay half a second longer than the flag so their particles can finish
         // after the sequence reports done.
         yield return new WaitForSeconds(0.5f);
-        Destroy(pfx1);
-        Destroy(pfx2);
+        Destroy(preGlowPfx);
+        Destroy(explodePfx);
     }
 
 }

@@ -247,10 +247,10 @@ public class UIResultsScreen2 : MonoBehaviour
 			m_cam.ApplyForceEffect(m_camShake);
 			// Effects are cloned under the confetti's parent, so the template objects stay
 			// untouched.
-			GameObject pfx = (GameObject)Instantiate(m_newBestPFX, m_confetti.transform.parent, false);
+			GameObject pfx = Instantiate(m_newBestPFX, m_confetti.transform.parent, false);
 			pfx.transform.position = m_newBest.transform.position;
 			pfx.SetActive(true);
-			pfx = (GameObject)Instantiate(m_confetti, m_confetti.transform.parent, false);
+			pfx = Instantiate(m_confetti, m_confetti.transform.parent, false);
 			pfx.transform.position = m_confetti.transform.position;
 			pfx.SetActive(true);
 			m_highScoreAudioLink.Play();
@@ -289,7 +289,7 @@ public class UIResultsScreen2 : MonoBehaviour
 			}
 			m_cars[i].localScale = Vector3.one;
 			m_cam.ApplyForceEffect(m_camShake);
-			GameObject pfx = (GameObject)Instantiate(m_pfx, m_pfx.transform.parent, false);
+			GameObject pfx = Instantiate(m_pfx, m_pfx.transform.parent, false);
 			pfx.transform.position = m_cars[i].transform.position + (new Vector3(0, 0.3f, 0));
 			pfx.SetActive(true);
 
@@ -311,7 +311,7 @@ public class UIResultsScreen2 : MonoBehaviour
 			}
 			m_cam.ApplyForceEffect(m_camShake);
 			m_moreCarsTransform.localScale = Vector3.one;
-			GameObject pfx = (GameObject)Instantiate(m_pfx, m_pfx.transform.parent, false);
+			GameObject pfx = Instantiate(m_pfx, m_pfx.transform.parent, false);
 			pfx.transform.position = m_moreCarsTransform.position;
 			pfx.SetActive(true);
 			m_carsWreckedText.text = Bootstrap.Instance.RewardManager.Killed.Count.ToString();
@@ -348,7 +348,6 @@ public class UIResultsScreen2 : MonoBehaviour
 		{
 			m_wreckedByText.text = ScriptLocalization.Get("Cars Wrecked:");
 
-			int k = Bootstrap.Instance.RewardManager.Killed.Count;
 			float xOffset = 0;
 			float yOffset = 0;
 			float basePosOffset = 0;
@@ -377,7 +376,7 @@ public class UIResultsScreen2 : MonoBehaviour
 			{
 				Car thisCar = m_rewardController.GetCar(Bootstrap.Instance.RewardManager.Killed[i]);
 
-				UICarSubMenu carContainer = Instantiate(m_carContainer, m_carContainer.transform.parent, false) as UICarSubMenu;
+				UICarSubMenu carContainer = Instantiate(m_carContainer, m_carContainer.transform.parent, false);
 				carContainer.gameObject.SetActive(true);
 				// The car object is reparented into the UI container's mesh, so it now moves with
 				// that container.
@@ -403,7 +402,7 @@ public class UIResultsScreen2 : MonoBehaviour
 
 				Car thisCar = m_rewardController.GetCar(Bootstrap.Instance.RewardManager.Killer);
 
-				UICarSubMenu carContainer = Instantiate(m_carContainer, m_carContainer.transform.parent, false) as UICarSubMenu;
+				UICarSubMenu carContainer = Instantiate(m_carContainer, m_carContainer.transform.parent, false);
 				carContainer.gameObject.SetActive(true);
 				thisCar.transform.SetParent(carContainer.m_carMesh);
 				thisCar.transform.localPosition = Vector3.zero;
@@ -421,7 +420,7 @@ public class UIResultsScreen2 : MonoBehaviour
 
 				Car thisCar = m_rewardController.GetCar(Bootstrap.Instance.InventoryManager.CurrentCar);
 
-				UICarSubMenu carContainer = Instantiate(m_carContainer, m_carContainer.transform.parent, false) as UICarSubMenu;
+				UICarSubMenu carContainer = Instantiate(m_carContainer, m_carContainer.transform.parent, false);
 				carContainer.gameObject.SetActive(true);
 				thisCar.transform.SetParent(carContainer.m_carMesh);
 				thisCar.transform.localPosition = Vector3.zero;
@@ -449,7 +448,7 @@ public class UIResultsScreen2 : MonoBehaviour
 	{
 		yield return new WaitForSeconds(0.5f);
 		float timer = 0;
-		float finalScore = Bootstrap.Instance.AdManager.ShopAdCoins + m_coinReward;
+		float finalCoins = Bootstrap.Instance.AdManager.ShopAdCoins + m_coinReward;
 		float tickUpTime = Mathf.Lerp(0.5f, 1f, Bootstrap.Instance.AdManager.ShopAdCoins / 1500);
 
 		MasterAudioLoopLink loopLink = new MasterAudioLoopLink();
@@ -457,14 +456,14 @@ public class UIResultsScreen2 : MonoBehaviour
 	
 		while(timer < tickUpTime)
 		{
-			m_coinsText.text = "+" + Mathf.FloorToInt(Mathf.Lerp(m_coinReward, finalScore, timer / tickUpTime));
+			m_coinsText.text = "+" + Mathf.FloorToInt(Mathf.Lerp(m_coinReward, finalCoins, timer / tickUpTime));
 			timer += Time.deltaTime;
 
 			loopLink.SetPitch(m_countUpPitchCurve.Evaluate(timer));
 			yield return null;
 		}
 
-		m_coinsText.text = "+" + finalScore;
+		m_coinsText.text = "+" + finalCoins;
 		loopLink.Stop();
 		m_countFinishedAudioLink.Play();
 	}
@@ -526,10 +525,10 @@ public class UIResultsScreen2 : MonoBehaviour
 			m_removeUI[i].SetActive(false);
 		}
 
-		int aa = QualitySettings.antiAliasing;
+		int previousAntiAliasing = QualitySettings.antiAliasing;
 		QualitySettings.antiAliasing = 8;
 
-		ShadowResolution sr = QualitySettings.shadowResolution;
+		ShadowResolution previousShadowResolution = QualitySettings.shadowResolution;
 		QualitySettings.shadowResolution = ShadowResolution.VeryHigh;
 
 		yield return new WaitForEndOfFrame();
@@ -546,8 +545,8 @@ public class UIResultsScreen2 : MonoBehaviour
 
 		Debug.LogFormat("Screenshot saved at {0}", path);
 
-		QualitySettings.antiAliasing = aa;
-		QualitySettings.shadowResolution = sr;
+		QualitySettings.antiAliasing = previousAntiAliasing;
+		QualitySettings.shadowResolution = previousShadowResolution;
 
 		for(int i = 0; i < m_removeUI.Length; i++)
 		{
