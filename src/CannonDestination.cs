@@ -16,11 +16,11 @@ public class CannonDestination : MonoBehaviour
 
 	void Start()
 	{
-		// Drops the point onto ground in layers 8 or 9 by casting down from 10 units above it.
+		// Drops the point onto the Ground or HigherGround layer by casting down from 10 units above it.
 		RaycastHit hit = new RaycastHit();
 
 		Ray ray = new Ray(this.transform.position + new Vector3(0, 10, 0), Vector3.down);
-		Physics.Raycast(ray, out hit, float.MaxValue, (1 << 8) | (1 << 9));
+		Physics.Raycast(ray, out hit, float.MaxValue, (1 << Layers.Ground) | (1 << Layers.HigherGround));
 		// If the ray hits nothing, hit.point stays zero and the point moves to the world origin.
 		transform.position = hit.point;
 

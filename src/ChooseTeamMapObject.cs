@@ -14,11 +14,10 @@ public class ChooseTeamMapObject : MonoBehaviour
 		// Fires only once, for the first car to enter, whether or not it is the local player.
 		if (!m_triggered)
 		{
-			var c = other.gameObject.GetComponent<Car>();
-			if (c != null)
+			var car = other.gameObject.GetComponent<Car>();
+			if (car != null)
 			{
 				m_triggered = true;
-				var car = other.gameObject.GetComponent<Car>();
 				if (car == Car.LocalPlayerCar)
 				{
 					// One tutorial AI is created for each of the first two tutorial spawners.

@@ -99,7 +99,7 @@ public class ComboManager : MonoBehaviour
 	/// <summary>
 	/// Every known combo, in list order, with whether it has been found.
 	/// </summary>
-	public Dictionary<string, bool> GetComboProgess()
+	public Dictionary<string, bool> GetComboProgress()
 	{
 		Dictionary<string, bool> progress = new Dictionary<string, bool>();
 		foreach (Combo c in m_combos)

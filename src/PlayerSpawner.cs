@@ -58,13 +58,13 @@ public class PlayerSpawner : MonoBehaviour
 	/// </summary>
 	public static Transform GetRandomSpawner()
 	{
-		var debugIndex = Random.Range(0, m_serverLookup.Count);
+		var randomIndex = Random.Range(0, m_serverLookup.Count);
 		foreach (var s in m_serverLookup)
 		{
-			if (debugIndex == 0)
+			if (randomIndex == 0)
 				return s.Value.transform;
 
-			--debugIndex;
+			--randomIndex;
 		}
 
 		return null;

@@ -42,22 +42,22 @@ public class UIGemCounter : MonoBehaviour {
     }
 
     private void Update() {
-		float d = SmashableMaster.Instance.ClosestGemDistance();
+		float gemDistance = SmashableMaster.Instance.ClosestGemDistance();
 		if (m_useDebugDistance) {
-			d = m_debugDistance;
+			gemDistance = m_debugDistance;
 		}
 		
-		if (d < m_distance.Max) {
+		if (gemDistance < m_distance.Max) {
 			// InverseLerp runs from Max to Min, so t is 0 at the far edge and 1 when close: with
-			// distance 10..50, d=20 gives t=0.75.
-			float alpha = Mathf.Lerp(m_alpha.Min, m_alpha.Max, Mathf.InverseLerp(m_distance.Max, m_distance.Min, d));
-			float speed = Mathf.Lerp(m_pulseSpeed.Min, m_pulseSpeed.Max, Mathf.InverseLerp(m_distance.Max, m_distance.Min, d));
+			// distance 10..50, gemDistance=20 gives t=0.75.
+			float alpha = Mathf.Lerp(m_alpha.Min, m_alpha.Max, Mathf.InverseLerp(m_distance.Max, m_distance.Min, gemDistance));
+			float speed = Mathf.Lerp(m_pulseSpeed.Min, m_pulseSpeed.Max, Mathf.InverseLerp(m_distance.Max, m_distance.Min, gemDistance));
 			// Time is accumulated at a distance-dependent speed, so the curve phase stays
 			// continuous as the pulse rate changes.
 			m_time += Time.deltaTime * speed;
 			m_col.a = m_alphaCurve.Evaluate(m_time) * alpha;
 			m_backing.color = m_col;
-			m_bar.fillAmount = Mathf.InverseLerp(m_distance.Max, m_distance.Min, d);
+			m_bar.fillAmount = Mathf.InverseLerp(m_distance.Max, m_distance.Min, gemDistance);
 		} else {
 			// Resetting the phase makes the pulse restart from the curve's start each time a gem
 			// comes into range.

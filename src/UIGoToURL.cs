@@ -23,7 +23,7 @@ public class UIGoToURL : MonoBehaviour {
 		#endif
 	}
 
-    public void SimpleLink(string s) {
-        Application.OpenURL(s);
+    public void SimpleLink(string url) {
+        Application.OpenURL(url);
     }
 }

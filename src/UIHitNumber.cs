@@ -46,10 +46,10 @@ public class UIHitNumber : MonoBehaviour {
         // With no tracked transform the number is never positioned and m_lastPos stays at its
         // default.
         if (m_transformPos != null) {
-            Vector3 vec = m_cam.WorldToViewportPoint(m_transformPos.position);
+            Vector3 viewportPos = m_cam.WorldToViewportPoint(m_transformPos.position);
             // Clamping to 5%–95% of the viewport keeps numbers for off-screen targets at the
             // screen edge.
-            m_lastPos = new Vector3(Mathf.Clamp(vec.x, 0.05f, 0.95f) * m_parentCanvas.rect.width, Mathf.Clamp(vec.y, 0.05f, 0.95f) * m_parentCanvas.rect.height) + (Vector3)m_offset + (Vector3)m_movePos;
+            m_lastPos = new Vector3(Mathf.Clamp(viewportPos.x, 0.05f, 0.95f) * m_parentCanvas.rect.width, Mathf.Clamp(viewportPos.y, 0.05f, 0.95f) * m_parentCanvas.rect.height) + (Vector3)m_offset + (Vector3)m_movePos;
             transform.localPosition = m_lastPos;
         }
     }

@@ -37,44 +37,44 @@ public class UIImageGradient : BaseMeshEffect
 		List<UIVertex> vertexList = new List<UIVertex>();
 		helper.GetUIVertexStream(vertexList);
 
-		float bottomY = float.MaxValue;
-		float topY = float.MinValue;
+		float minPos = float.MaxValue;
+		float maxPos = float.MinValue;
 
 		if (vertical)
 		{
 			for (int i = 0; i < vertexList.Count; i++)
 			{
-				bottomY = Mathf.Min(bottomY, vertexList[i].position.y);
-				topY = Mathf.Max(topY, vertexList[i].position.y);
+				minPos = Mathf.Min(minPos, vertexList[i].position.y);
+				maxPos = Mathf.Max(maxPos, vertexList[i].position.y);
 			}
 		}
 		else {
 			for (int i = 0; i < vertexList.Count; i++)
 			{
-				bottomY = Mathf.Min(bottomY, vertexList[i].position.x);
-				topY = Mathf.Max(topY, vertexList[i].position.x);
+				minPos = Mathf.Min(minPos, vertexList[i].position.x);
+				maxPos = Mathf.Max(maxPos, vertexList[i].position.x);
 			}
 		}
 
 		// If every vertex sits on the same line this span is zero and the division below gives NaN
 		// or infinity.
-		float topIsh = topY - bottomY;
+		float span = maxPos - minPos;
 
 		UIVertex uiVertex = new UIVertex();
 		for (int i = 0; i < helper.currentVertCount; i++)
 		{
-			float yIsh = 0;
+			float gradientPos = 0;
 			helper.PopulateUIVertex(ref uiVertex, i);
 
 			if (vertical) {
 				// Maps each vertex to 0 at the bottom edge and 1 at the top; for example y 25
 				// between 0 and 100 gives 0.25.
-				yIsh = (uiVertex.position.y - bottomY) / topIsh;
+				gradientPos = (uiVertex.position.y - minPos) / span;
 			} else {
-				yIsh = (uiVertex.position.x - bottomY) / topIsh;
+				gradientPos = (uiVertex.position.x - minPos) / span;
 			}
 
-			uiVertex.color = m_gradient.Evaluate(yIsh);
+			uiVertex.color = m_gradient.Evaluate(gradientPos);
 
 			helper.SetUIVertex(uiVertex, i);
 		}

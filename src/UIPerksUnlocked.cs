@@ -44,7 +44,7 @@ public class UIPerksUnlocked : MonoBehaviour {
             if (Bootstrap.Instance.PlayfabManager.HasFoundPerk(perk.name))
             {
                 // Copies are parented beside the template so they share its layout group.
-                GameObject newPerk = Instantiate(m_fullPerk, m_fullPerk.transform.parent, false) as GameObject;
+                GameObject newPerk = Instantiate(m_fullPerk, m_fullPerk.transform.parent, false);
                 newPerk.GetComponentInChildren<Text>(true).text = I2.Loc.ScriptLocalization.Get("Perks/" + perk.m_displayDescription);
                 newPerk.SetActive(true);
                 m_perks.Add(newPerk);
@@ -52,7 +52,7 @@ public class UIPerksUnlocked : MonoBehaviour {
             }
             else
             {
-                GameObject newPerk = Instantiate(m_emptyPerk, m_emptyPerk.transform.parent, false) as GameObject;
+                GameObject newPerk = Instantiate(m_emptyPerk, m_emptyPerk.transform.parent, false);
                 newPerk.GetComponentInChildren<Text>(true).text = I2.Loc.ScriptLocalization.Get("Perks/" + perk.m_displayDescription);
                 newPerk.SetActive(true);
                 m_perks.Add(newPerk);

@@ -11,7 +11,7 @@ public class UIPingDisplay : MonoBehaviour {
     {
         // The localised format receives half the round trip, as an estimate of one-way delay in
         // milliseconds.
-        string ping = ScriptLocalization.Get("Ping Info");
-        m_pingtext.text = string.Format(ping, (PhotonNetwork.networkingPeer.RoundTripTime / 2).ToString());
+        string pingFormat = ScriptLocalization.Get("Ping Info");
+        m_pingtext.text = string.Format(pingFormat, (PhotonNetwork.networkingPeer.RoundTripTime / 2).ToString());
     }
 }

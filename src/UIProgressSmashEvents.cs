@@ -15,7 +15,7 @@ public class UIProgressSmashEvents : MonoBehaviour
 
     public float m_completionRatio;
 
-    private List<GameObject> m_perks = new List<GameObject>();
+    private List<GameObject> m_eventRows = new List<GameObject>();
 
     /// <summary>
     /// Same rebuild as the perk list, but rows come from combo progress, where a true value counts
@@ -25,11 +25,11 @@ public class UIProgressSmashEvents : MonoBehaviour
     {
         m_foundEvent.SetActive(false);
         m_emptyEvent.SetActive(false);
-        foreach (GameObject perk in m_perks)
+        foreach (GameObject row in m_eventRows)
         {
-            Destroy(perk);
+            Destroy(row);
         }
-        m_perks.Clear();
+        m_eventRows.Clear();
 
         int found = 0;
 
@@ -38,26 +38,24 @@ public class UIProgressSmashEvents : MonoBehaviour
             return;
         }
 
-        Dictionary<string, bool> comboProgress = new Dictionary<string, bool>();
-        // The empty dictionary created above is replaced by this result.
-        comboProgress = Bootstrap.Instance.ComboManager.GetComboProgess();
+        Dictionary<string, bool> comboProgress = Bootstrap.Instance.ComboManager.GetComboProgress();
 
         foreach (KeyValuePair<string, bool> combo in comboProgress)
         {
             if (combo.Value)
             {
-                GameObject newPerk = Instantiate(m_foundEvent, m_foundEvent.transform.parent, false) as GameObject;
-                newPerk.GetComponentInChildren<Text>(true).text = ScriptLocalization.Get(combo.Key);
-                newPerk.SetActive(true);
-                m_perks.Add(newPerk);
+                GameObject newRow = Instantiate(m_foundEvent, m_foundEvent.transform.parent, false);
+                newRow.GetComponentInChildren<Text>(true).text = ScriptLocalization.Get(combo.Key);
+                newRow.SetActive(true);
+                m_eventRows.Add(newRow);
                 found++;
             }
             else
             {
-                GameObject newPerk = Instantiate(m_emptyEvent, m_emptyEvent.transform.parent, false) as GameObject;
-                newPerk.GetComponentInChildren<Text>(true).text = ScriptLocalization.Get(combo.Key);
-                newPerk.SetActive(true);
-                m_perks.Add(newPerk);
+                GameObject newRow = Instantiate(m_emptyEvent, m_emptyEvent.transform.parent, false);
+                newRow.GetComponentInChildren<Text>(true).text = ScriptLocalization.Get(combo.Key);
+                newRow.SetActive(true);
+                m_eventRows.Add(newRow);
             }
         }
 

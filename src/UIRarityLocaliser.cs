@@ -16,29 +16,29 @@ public class UIRarityLocaliser : MonoBehaviour
     /// </summary>
     private void OnEnable()
     {
-        string key;
+        string chanceText;
 
         switch (m_rarity)
         {
             case Rarity.Common:
-                key = ScriptLocalization.GetFormat("Chance Common", m_amount.ToString());
+                chanceText = ScriptLocalization.GetFormat("Chance Common", m_amount.ToString());
                 break;
             case Rarity.Special:
-                key = ScriptLocalization.GetFormat("Chance Special", m_amount.ToString());
+                chanceText = ScriptLocalization.GetFormat("Chance Special", m_amount.ToString());
                 break;
             case Rarity.Rare:
-                key = ScriptLocalization.GetFormat("Chance Rare", m_amount.ToString());
+                chanceText = ScriptLocalization.GetFormat("Chance Rare", m_amount.ToString());
                 break;
             case Rarity.Legendary:
-                key = ScriptLocalization.GetFormat("Chance Legendary", m_amount.ToString());
+                chanceText = ScriptLocalization.GetFormat("Chance Legendary", m_amount.ToString());
                 break;
             default:
                 // Shown when the rarity matches no case.
-                key = "???";
+                chanceText = "???";
                 break;
         }
 
-        gameObject.GetComponent<Text>().text = key;
+        gameObject.GetComponent<Text>().text = chanceText;
     }
 
     private enum Rarity

@@ -10,8 +10,8 @@ public class UIScaleObject : MonoBehaviour
     /// </summary>
     public void OnEnable()
     {
-        float maxWidth = gameObject.GetComponent<RectTransform>().rect.width;
-        float trueWidth = transform.parent.gameObject.GetComponent<RectTransform>().rect.width;
-        transform.localScale = Vector3.Min(Vector3.one, Vector3.one * (trueWidth / maxWidth));
+        float ownWidth = gameObject.GetComponent<RectTransform>().rect.width;
+        float parentWidth = transform.parent.gameObject.GetComponent<RectTransform>().rect.width;
+        transform.localScale = Vector3.Min(Vector3.one, Vector3.one * (parentWidth / ownWidth));
     }
 }

@@ -241,7 +241,7 @@ public class MatchTests
 				Assert.Equal(Smashable.SmashedState.SMASHED, bench.GetSmashedState);
 				Assert.Equal(100, Scene.Get<int>(car, "m_score"));
 				Assert.Equal("100", hits.GetComponentInChildren<UIHitNumber>().m_damage.text);
-				Assert.True(bootstrap.ComboManager.GetComboProgess()["Smasher"]);
+				Assert.True(bootstrap.ComboManager.GetComboProgress()["Smasher"]);
 				Assert.False(bench.GetComponent<BoxCollider>().enabled);
 				Assert.False(bench.GetComponent<MeshRenderer>().enabled);
 				Assert.True(debris.gameObject.activeSelf);
